@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members, so it does nothing beyond being a component.
+/// </summary>
+public class GameCenterAuthenticator : MonoBehaviour
+{
+}

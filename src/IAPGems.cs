@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class IAPGems : MoneyIAPBase
+{
+	public int gemAmount;
+}

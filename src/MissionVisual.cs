@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class MissionVisual : MonoBehaviour
+{
+	public int missionIndex;
+	public UILabel missionDescription;
+	public UISprite completedIcon;
+	public UILabel rewardLabel;
+	public UISprite missionIcon;
+	
+	MissionHandler m;
+	
+	void Start()
+	{
+		m = MissionHandler.Instance;
+	}
+	
+	public void OnEnable()
+	{
+		// NOTE: Hack to prevent null reference exception in empty sandbox.
+		if(m == null)
+		{
+			return;
+		}
+		
+		MissionHandler.Mission msg = m.Missions[m.CurrentMissions[missionIndex]];
+		missionDescription.text = msg.description;
+		completedIcon.gameObject.SetActive(msg.isCompleted);
+		rewardLabel.text = msg.reward.ToString();
+		missionIcon.spriteName = msg.sprite.spriteName;
+		missionIcon.SetRect(missionIcon.transform.localPosition.x - msg.sprite.localSize.x / 2, missionIcon.transform.localPosition.y - msg.sprite.localSize.y / 2, msg.sprite.localSize.x,  msg.sprite.localSize.y);
+	}
+}
