@@ -91,7 +91,7 @@ public class TransformRecord : MonoBehaviour
 		while(currentDistanceOffset > currentSegmentDistance && iterations < frameBuffer)
 		{
 			iterator--;
-			if(iterator <= 0)
+			if(iterator < 0)
 			{
 				iterator = frameBuffer - 1;
 			}

@@ -7,6 +7,7 @@ namespace UnityEngine
 		internal int buildIndex;
 		internal string sceneName;
 		internal bool additive;
+		internal bool async;
 
 		public bool allowSceneActivation { get; set; } = true;
 

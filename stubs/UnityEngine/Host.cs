@@ -193,7 +193,7 @@ namespace UnityEngine
 		internal static AsyncOperation QueueLoad(int buildIndex, string name, bool additive, bool async)
 		{
 			AsyncOperation op = new AsyncOperation();
-			op.progress = async ? 0f : 0.9f;
+			op.async = async;
 			op.buildIndex = buildIndex;
 			op.sceneName = name;
 			op.additive = additive;
@@ -201,22 +201,23 @@ namespace UnityEngine
 			return op;
 		}
 
-		// Loads rise to 0.9 over three frames, wait for allowSceneActivation, then build in order.
+		// Plain loads build at the end of the frame they were asked in. Async loads rise to 0.9 over three
+		// frames, wait for allowSceneActivation, then build, one after another in the order asked.
 		static void RunLoads()
 		{
-			while (loads.Count > 0)
+			bool blocked = false;
+			foreach (AsyncOperation op in loads.ToArray())
 			{
-				AsyncOperation op = loads[0];
-				if (op.progress < 0.9f)
+				if (op.async)
 				{
-					op.progress = Mathf.Min(0.9f, op.progress + 0.3f);
-					return;
+					if (blocked || op.progress < 0.9f || !op.allowSceneActivation)
+					{
+						op.progress = blocked ? op.progress : Mathf.Min(0.9f, op.progress + 0.3f);
+						blocked = true;
+						continue;
+					}
 				}
-				if (!op.allowSceneActivation)
-				{
-					return;
-				}
-				loads.RemoveAt(0);
+				loads.Remove(op);
 				BuildScene(op);
 				op.progress = 1f;
 				op.isDone = true;

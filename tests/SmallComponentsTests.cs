@@ -1,0 +1,178 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// J27: the small components, driven through the host's frame loop.
+public class SmallComponentsTests
+{
+	public SmallComponentsTests()
+	{
+		TestWorld.Reset();
+	}
+
+	static void Near(Vector3 expected, Vector3 actual)
+	{
+		Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
+	}
+
+	[Fact]
+	public void RotateTurnsByRealTimeWhileTheGameIsPaused()
+	{
+		GameObject go = TestWorld.Inactive("Gear");
+		go.transform.position = new Vector3(2, 3, 0);
+		go.AddComponent<Rotate>().Set("axis", Vector3.forward).Set("speed", 90f);
+		go.SetActive(true);
+		Time.timeScale = 0f;
+
+		Host.Step(60);
+
+		Near(new Vector3(2, 3, 0), go.transform.position);
+		Near(Quaternion.Euler(0, 0, 90) * Vector3.right, go.transform.right);
+	}
+
+	[Fact]
+	public void FaceForwardHoldsTheChosenAxisOnTheNormalizedDirection()
+	{
+		GameObject go = TestWorld.Inactive("Arrow");
+		go.AddComponent<FaceForward>().Set("dimension", FaceForward.Dimension.x).Set("direction", new Vector3(0, 4, 0)).Set("updateAfterAnimations", true);
+		go.SetActive(true);
+
+		Host.Step();
+		Near(Vector3.up, go.transform.right);
+		go.transform.rotation = Quaternion.identity;
+		Host.Step();
+
+		Near(Vector3.up, go.transform.right);
+	}
+
+	[Fact]
+	public void ChangeParentMovesUnderItsParentOnAwake()
+	{
+		GameObject parent = new GameObject("Holder");
+		parent.transform.position = new Vector3(10, 0, 0);
+		parent.transform.localScale = new Vector3(2, 2, 2);
+		GameObject go = TestWorld.Inactive("Hat");
+		ChangeParent change = go.AddComponent<ChangeParent>();
+		change.parent = parent.transform;
+		change.localPosition = new Vector3(1, 0, 0);
+		change.changeRotation = ChangeParent.Method.World;
+		change.localRotation = new Vector3(0, 0, 90);
+		change.changeScale = ChangeParent.Method.World;
+
+		go.SetActive(true);
+
+		Assert.Same(parent.transform, go.transform.parent);
+		Near(new Vector3(12, 0, 0), go.transform.position);
+		Near(Vector3.up, go.transform.right);
+		Near(Vector3.one, go.transform.lossyScale);
+	}
+
+	[Fact]
+	public void ChangeParentToChildFindsTheNodeAtStartAndTakesItsActivity()
+	{
+		GameObject rig = new GameObject("Rig");
+		GameObject hand = TestWorld.Inactive("Hand", new GameObject("Arm").transform);
+		hand.transform.parent.parent = rig.transform;
+		GameObject go = TestWorld.Inactive("Lamp");
+		go.AddComponent<ChangeParentToChild>().Set("searchUnder", rig.transform).Set("nodeName", "Hand")
+			.Set("delayTilStart", true).Set("changeActive", true).Set("localPosition", new Vector3(0, 1, 0));
+		go.SetActive(true);
+		Assert.Null(go.transform.parent);
+
+		Host.Step();
+
+		Assert.Same(hand.transform, go.transform.parent);
+		Assert.Equal(new Vector3(0, 1, 0), go.transform.localPosition);
+		Assert.False(go.activeSelf);
+	}
+
+	[Fact]
+	public void Set2DRenderingOrderSortsOnlyItsOwnRenderers()
+	{
+		GameObject go = TestWorld.Inactive("Rail");
+		SpriteRenderer own = go.AddComponent<SpriteRenderer>();
+		SpriteRenderer child = new GameObject("Child").AddComponent<SpriteRenderer>();
+		child.transform.parent = go.transform;
+		go.AddComponent<Set2DRenderingOrder>();
+
+		go.SetActive(true);
+
+		Assert.Equal("Tracks", own.sortingLayerName);
+		Assert.Equal("Default", child.sortingLayerName);
+	}
+
+	class BackgroundReceiver : MonoBehaviour
+	{
+		public UnityEngine.Object loaded;
+
+		void DoneLoading(UnityEngine.Object prefab)
+		{
+			loaded = prefab;
+		}
+	}
+
+	[Fact]
+	public void ContentManagerStreamsTheBackgroundToItsSender()
+	{
+		GameObject background = TestWorld.Inactive("Cave");
+		Host.RegisterResource("Backgrounds/Cave", background);
+		BackgroundReceiver receiver = new GameObject("Environment").AddComponent<BackgroundReceiver>();
+
+		ContentManager.LoadBackgroundPrefab("Backgrounds/Cave", new[] { "Textures/Rock", "Textures/Sky" }, receiver.gameObject, 1f);
+		Host.Step(50);
+		Assert.Null(receiver.loaded);
+		Host.Step(15);
+
+		Assert.Same(background, receiver.loaded);
+	}
+
+	[Fact]
+	public void AimerLaysTheTrajectoryAndFadesItOut()
+	{
+		GameObject marker = TestWorld.Inactive("Dot");
+		GameObject go = TestWorld.Inactive("Aim");
+		Aimer aimer = go.AddComponent<Aimer>();
+		aimer.aimerMarker = marker;
+		aimer.aimSegments = 3;
+		aimer.timeSteps = 2;
+		aimer.fadeInSpeed = 15f;
+		aimer.fadeOutSpeed = 10f;
+		go.SetActive(true);
+		Host.Step();
+		GameObject[] line = (GameObject[])aimer.Get("aimLine");
+
+		aimer.BuildAim(Vector3.zero, new Vector3(1, 2, 0), 0.1f);
+
+		Assert.Equal(new[] { true, true, false }, Array.ConvertAll(line, g => g.activeSelf));
+		Near(new Vector3(0.2f, 0.37f, 0), line[0].transform.position);
+		Near(new Vector3(0.4f, 0.7f, 0), line[1].transform.position);
+		Host.Step();
+		Assert.True(line[1].activeSelf);
+		Host.Step(3);
+		Assert.Equal(new[] { false, false, false }, Array.ConvertAll(line, g => g.activeSelf));
+	}
+
+	[Fact]
+	public void LoggerAndErrorPrintTheirPrefixes()
+	{
+		StringWriter output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			NestedDelayer script = new GameObject("Helper").AddComponent<NestedDelayer>();
+			Logger.DisplayObj(script, "{0} carts", 7);
+			Assert.True(Error.Display(true, "lost {0}", "gem"));
+			Assert.False(Error.Display(false, "never"));
+			Error.DisplayObj(script, "bad {0}", 1);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+
+		Assert.Equal(new[] { "NestedDelayer[Helper]: 7 carts", "Error: ERROR: lost gem", "Error: ERROR IN NestedDelayer[Helper]: bad 1" },
+			output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
+	}
+}
