@@ -45,7 +45,8 @@ namespace UnityEngine
 
 		internal static string LoadedLevelName { get; private set; } = "";
 
-		// Destroys every object (OnDisable/OnDestroy run) and forgets scenes, resources, time and input.
+		// Destroys every object (OnDisable/OnDestroy run) and forgets scenes, resources, time and input;
+		// the random numbers start again from seed 0.
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray())
@@ -67,6 +68,7 @@ namespace UnityEngine
 			Physics2D.Clear();
 			Rigidbody.bodies.Clear();
 			Time.Reset();
+			Random.InitState(0);
 			Input.Reset();
 			PlayerPrefs.Unload();
 			QuitRequested = false;
