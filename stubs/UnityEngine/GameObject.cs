@@ -126,7 +126,7 @@ namespace UnityEngine
 			{
 				Serializer.ApplyDefaults(c);
 			}
-			if (activeInHierarchy && !Host.Deferring)
+			if (activeInHierarchy && !Host.Held(this))
 			{
 				Host.Awaken(c);
 			}

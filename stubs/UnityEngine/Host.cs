@@ -289,9 +289,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal static bool Deferring
+		// Made by the builder running now: it wakes when the builder is done.
+		internal static bool Held(GameObject go)
 		{
-			get { return deferred != null; }
+			return deferred != null && deferred.Contains(go);
 		}
 
 		internal static void AddObject(GameObject go)
@@ -349,7 +350,7 @@ namespace UnityEngine
 			{
 				GameObject go = subtree[i].gameObject;
 				bool now = go.activeInHierarchy;
-				if (now == before[i] || go.destroyed || (now && deferred != null))
+				if (now == before[i] || go.destroyed || (now && Held(go)))
 				{
 					continue;
 				}
