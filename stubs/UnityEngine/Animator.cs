@@ -7,7 +7,6 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, int> states = new Dictionary<int, int>();
-		readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 		readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
 
 		public float speed = 1f;
@@ -73,13 +72,6 @@ namespace UnityEngine
 
 		public void SetLayerWeight(int layerIndex, float weight)
 		{
-			layerWeights[layerIndex] = weight;
-		}
-
-		public float GetLayerWeight(int layerIndex)
-		{
-			float w;
-			return layerWeights.TryGetValue(layerIndex, out w) ? w : (layerIndex == 0 ? 1f : 0f);
 		}
 
 		public void Update(float deltaTime)

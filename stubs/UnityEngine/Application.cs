@@ -23,16 +23,6 @@ namespace UnityEngine
 			get { return Host.PersistentDataPath; }
 		}
 
-		public static int loadedLevel
-		{
-			get { return Host.LoadedLevel; }
-		}
-
-		public static string loadedLevelName
-		{
-			get { return Host.LoadedLevelName; }
-		}
-
 		public static void OpenURL(string url)
 		{
 			Console.WriteLine("OpenURL: " + url);
@@ -43,24 +33,9 @@ namespace UnityEngine
 			Host.QuitRequested = true;
 		}
 
-		public static void LoadLevel(int index)
-		{
-			Host.QueueLoad(index, null, false, false);
-		}
-
-		public static void LoadLevel(string name)
-		{
-			Host.QueueLoad(-1, name, false, false);
-		}
-
 		public static AsyncOperation LoadLevelAsync(int index)
 		{
 			return Host.QueueLoad(index, null, false, true);
-		}
-
-		public static AsyncOperation LoadLevelAsync(string name)
-		{
-			return Host.QueueLoad(-1, name, false, true);
 		}
 
 		public static AsyncOperation LoadLevelAdditiveAsync(int index)

@@ -22,10 +22,5 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		public bool isActiveAndEnabled
-		{
-			get { return enabledField && gameObject.activeInHierarchy; }
-		}
 	}
 }

@@ -48,20 +48,5 @@ namespace UnityEngine
 		{
 			return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
 		}
-
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
-		}
-
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			return ViewportToScreenPoint(WorldToViewportPoint(position));
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(ScreenToViewportPoint(position));
-		}
 	}
 }

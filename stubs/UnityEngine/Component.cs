@@ -28,11 +28,6 @@ namespace UnityEngine
 			set { gameObjectField.tag = value; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return gameObjectField.tag == tag;
-		}
-
 		public Component GetComponent(System.Type type)
 		{
 			return gameObjectField.GetComponent(type);
@@ -58,24 +53,9 @@ namespace UnityEngine
 			return gameObjectField.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			return gameObjectField.GetComponentInParent<T>();
-		}
-
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			gameObjectField.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			gameObjectField.SendMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			gameObjectField.BroadcastMessage(methodName, parameter, options);
 		}
 
 		// Unity 4's shortcuts to the first component of a kind.

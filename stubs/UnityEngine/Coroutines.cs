@@ -1,7 +1,8 @@
 // Part of the stand-in for the Unity engine (not on these machines): runs coroutines and timed invokes
 // the way the player does. StartCoroutine runs the routine up to its first yield at once; the host
 // resumes it in the frame phase its yield asks for (a frame, scaled seconds, a fixed step, the end of the
-// frame, another coroutine or a nested IEnumerator, an AsyncOperation).
+// frame, another coroutine or a nested IEnumerator, an AsyncOperation). Invoke calls a method by name
+// once its scaled delay is over.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,7 +18,6 @@ namespace UnityEngine
 			internal MonoBehaviour owner;
 			internal string methodName;
 			internal double due;
-			internal float rate;
 			internal int frame;
 			internal bool cancelled;
 		}
@@ -157,9 +157,9 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float rate)
+		internal static void AddInvoke(MonoBehaviour owner, string methodName, float time)
 		{
-			invokes.Add(new Invocation { owner = owner, methodName = methodName, due = Time.timeExact + time, rate = rate, frame = Time.frameCount });
+			invokes.Add(new Invocation { owner = owner, methodName = methodName, due = Time.timeExact + time, frame = Time.frameCount });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour owner, string methodName)
@@ -171,11 +171,6 @@ namespace UnityEngine
 					i.cancelled = true;
 				}
 			}
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-		{
-			return invokes.Exists(i => !i.cancelled && ReferenceEquals(i.owner, owner) && i.methodName == methodName);
 		}
 
 		internal static void RunInvokes()
@@ -190,14 +185,7 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				if (i.rate < 0)
-				{
-					i.cancelled = true;
-				}
-				else
-				{
-					i.due += i.rate;
-				}
+				i.cancelled = true;
 				Messages.Invoke(i.owner, i.methodName, null);
 			}
 			invokes.RemoveAll(i => i.cancelled);

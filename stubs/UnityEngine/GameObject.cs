@@ -29,14 +29,6 @@ namespace UnityEngine
 			Host.AddObject(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components)
-			{
-				AddComponent(t);
-			}
-		}
-
 		public Transform transform
 		{
 			get { return transformField; }
@@ -97,11 +89,6 @@ namespace UnityEngine
 					t.gameObject.activeSelfField = state;
 				}
 			});
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
 		}
 
 		public T AddComponent<T>() where T : Component
@@ -189,45 +176,11 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parentField)
-			{
-				T c = t.gameObject.GetComponent<T>();
-				if (c != null && t.gameObject.activeInHierarchy)
-				{
-					return c;
-				}
-			}
-			return default(T);
-		}
-
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!Messages.SendToObject(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-			}
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			foreach (Transform t in transform.Subtree())
-			{
-				if (t.gameObject.activeInHierarchy)
-				{
-					received |= Messages.SendToObject(t.gameObject, methodName, parameter);
-				}
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 			}
 		}
 
@@ -246,18 +199,6 @@ namespace UnityEngine
 				if (found != null && found.gameObject.activeInHierarchy)
 				{
 					return found.gameObject;
-				}
-			}
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Host.objects)
-			{
-				if (!go.destroyed && go.tag == tag && go.activeInHierarchy)
-				{
-					return go;
 				}
 			}
 			return null;

@@ -41,10 +41,6 @@ namespace UnityEngine
 
 		public static bool QuitRequested { get; internal set; }
 
-		internal static int LoadedLevel { get; private set; }
-
-		internal static string LoadedLevelName { get; private set; } = "";
-
 		// Destroys every object (OnDisable/OnDestroy run) and forgets scenes, resources, time and input;
 		// the random numbers start again from seed 0.
 		public static void Reset()
@@ -72,8 +68,6 @@ namespace UnityEngine
 			Input.Reset();
 			PlayerPrefs.Unload();
 			QuitRequested = false;
-			LoadedLevel = 0;
-			LoadedLevelName = "";
 		}
 
 		public static void RegisterScene(int buildIndex, string name, Action build)
@@ -254,8 +248,6 @@ namespace UnityEngine
 						DestroyNow(go);
 					}
 				}
-				LoadedLevel = index;
-				LoadedLevelName = scenes[index].Key;
 			}
 			Build(scenes[index].Value);
 		}

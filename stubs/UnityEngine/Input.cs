@@ -20,11 +20,6 @@ namespace UnityEngine
 			get { return new Touch[0]; }
 		}
 
-		public static int touchCount
-		{
-			get { return 0; }
-		}
-
 		public static bool GetKey(KeyCode key)
 		{
 			return held.Contains(key);
@@ -38,21 +33,6 @@ namespace UnityEngine
 		public static bool GetKeyUp(KeyCode key)
 		{
 			return up.Contains(key);
-		}
-
-		public static bool GetMouseButton(int button)
-		{
-			return held.Contains(KeyCode.Mouse0 + button);
-		}
-
-		public static bool GetMouseButtonDown(int button)
-		{
-			return down.Contains(KeyCode.Mouse0 + button);
-		}
-
-		public static bool GetMouseButtonUp(int button)
-		{
-			return up.Contains(KeyCode.Mouse0 + button);
 		}
 
 		internal static void SetKey(KeyCode key, bool isHeld)

@@ -20,8 +20,6 @@ namespace UnityEngine
 		RightShift = 303,
 		LeftShift = 304,
 		LeftControl = 306,
-		Mouse0 = 323,
-		Mouse1 = 324,
-		Mouse2 = 325
+		Mouse0 = 323
 	}
 }

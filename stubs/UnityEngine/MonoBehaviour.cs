@@ -26,16 +26,6 @@ namespace UnityEngine
 			Coroutines.Stop(this, c => c.methodName == methodName);
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutines.Stop(this, c => c.routine == routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			Coroutines.Stop(this, c => c == routine);
-		}
-
 		public void StopAllCoroutines()
 		{
 			Coroutines.Stop(this, c => true);
@@ -43,12 +33,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			Coroutines.AddInvoke(this, methodName, time, -1);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Coroutines.AddInvoke(this, methodName, time, repeatRate);
+			Coroutines.AddInvoke(this, methodName, time);
 		}
 
 		public void CancelInvoke()
@@ -59,11 +44,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName)
 		{
 			Coroutines.CancelInvoke(this, methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Coroutines.IsInvoking(this, methodName);
 		}
 
 		public static void print(object message)

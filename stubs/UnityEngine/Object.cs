@@ -18,11 +18,6 @@ namespace UnityEngine
 			set { objectName = value; }
 		}
 
-		public int GetInstanceID()
-		{
-			return id;
-		}
-
 		public override string ToString()
 		{
 			return name + " (" + GetType().FullName + ")";

@@ -10,11 +10,6 @@ namespace UnityEngine
 			return Host.resources.TryGetValue(path, out asset) ? asset : null;
 		}
 
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path) as T;
-		}
-
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			return new AsyncOperation { progress = 1f, isDone = true };

@@ -10,7 +10,6 @@ namespace UnityEngine
 
 		public float mass = 1f;
 		public bool useGravity = true;
-		public bool isKinematic;
 		public Vector3 velocity;
 		Vector3 force;
 
@@ -30,7 +29,7 @@ namespace UnityEngine
 			bodies.RemoveAll(b => b.destroyed);
 			foreach (Rigidbody b in bodies)
 			{
-				if (b.isKinematic || !b.gameObject.activeInHierarchy)
+				if (!b.gameObject.activeInHierarchy)
 				{
 					continue;
 				}

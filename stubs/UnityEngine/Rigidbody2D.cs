@@ -6,6 +6,5 @@ namespace UnityEngine
 	{
 		public Vector2 velocity;
 		public float angularVelocity;
-		public bool isKinematic;
 	}
 }

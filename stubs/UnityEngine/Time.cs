@@ -28,11 +28,6 @@ namespace UnityEngine
 			get { return inFixed ? fixedDeltaTime : frameDelta; }
 		}
 
-		public static float fixedTime
-		{
-			get { return (float)fixedTimeExact; }
-		}
-
 		public static float unscaledDeltaTime
 		{
 			get { return unscaledDelta; }

@@ -49,12 +49,6 @@ namespace UnityEngine
 			set { localRotationField = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return parentField == null ? localScaleField : Vector3.Scale(parentField.lossyScale, localScaleField); }
@@ -135,11 +129,6 @@ namespace UnityEngine
 			return parentField == null ? p : parentField.TransformPoint(p);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 point)
 		{
 			Vector3 p = parentField == null ? point : parentField.InverseTransformPoint(point);
@@ -152,19 +141,9 @@ namespace UnityEngine
 			return rotation * direction;
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
 		{
 			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
 		}
 
 		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
@@ -185,28 +164,11 @@ namespace UnityEngine
 			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
 		}
 
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			if (relativeTo == Space.Self)
-			{
-				localRotationField = localRotationField * Quaternion.AngleAxis(angle, axis);
-			}
-			else
-			{
-				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-			}
-		}
-
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			position = point + q * (position - point);
 			rotation = q * rotation;
-		}
-
-		public void LookAt(Vector3 worldPosition)
-		{
-			rotation = Quaternion.LookRotation(worldPosition - position);
 		}
 
 		// A child by name, or by a path of names ("a/b").
@@ -232,18 +194,6 @@ namespace UnityEngine
 		public Transform GetChild(int index)
 		{
 			return children[index];
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.parentField)
-			{
-				if (t == parent)
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 
 		public IEnumerator GetEnumerator()

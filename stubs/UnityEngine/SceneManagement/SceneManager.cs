@@ -20,11 +20,6 @@ namespace UnityEngine.SceneManagement
 			Host.QueueLoad(-1, sceneName, mode == LoadSceneMode.Additive, false);
 		}
 
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-		{
-			return Host.QueueLoad(sceneBuildIndex, null, mode == LoadSceneMode.Additive, true);
-		}
-
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
 		{
 			return Host.QueueLoad(-1, sceneName, mode == LoadSceneMode.Additive, true);
