@@ -45,7 +45,8 @@ namespace UnityEngine
 
 		internal static string LoadedLevelName { get; private set; } = "";
 
-		// Destroys every object (OnDisable/OnDestroy run) and forgets scenes, resources, time and input.
+		// Destroys every object (OnDisable/OnDestroy run) and forgets scenes, resources, time and input;
+		// the random numbers start again from seed 0.
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray())
@@ -67,6 +68,7 @@ namespace UnityEngine
 			Physics2D.Clear();
 			Rigidbody.bodies.Clear();
 			Time.Reset();
+			Random.InitState(0);
 			Input.Reset();
 			PlayerPrefs.Unload();
 			QuitRequested = false;
@@ -287,9 +289,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal static bool Deferring
+		// Made by the builder running now: it wakes when the builder is done.
+		internal static bool Held(GameObject go)
 		{
-			get { return deferred != null; }
+			return deferred != null && deferred.Contains(go);
 		}
 
 		internal static void AddObject(GameObject go)
@@ -347,7 +350,7 @@ namespace UnityEngine
 			{
 				GameObject go = subtree[i].gameObject;
 				bool now = go.activeInHierarchy;
-				if (now == before[i] || go.destroyed || (now && deferred != null))
+				if (now == before[i] || go.destroyed || (now && Held(go)))
 				{
 					continue;
 				}
