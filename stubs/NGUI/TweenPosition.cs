@@ -1,0 +1,14 @@
+// Stand-in for NGUI's TweenPosition (the NGUI UI library is not on these machines): moves the
+// object's local position from `from` to `to`.
+using UnityEngine;
+
+public class TweenPosition : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+
+	protected override void Sample(float factor)
+	{
+		transform.localPosition = Vector3.Lerp(from, to, factor);
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for NGUI's TweenScale (the NGUI UI library is not on these machines): scales the object
+// (local scale) from `from` to `to`.
+using UnityEngine;
+
+public class TweenScale : UITweener
+{
+	public Vector3 from = Vector3.one;
+	public Vector3 to = Vector3.one;
+
+	protected override void Sample(float factor)
+	{
+		transform.localScale = Vector3.Lerp(from, to, factor);
+	}
+}
