@@ -175,4 +175,96 @@ public class SmallComponentsTests
 		Assert.Equal(new[] { "NestedDelayer[Helper]: 7 carts", "Error: ERROR: lost gem", "Error: ERROR IN NestedDelayer[Helper]: bad 1" },
 			output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
 	}
+
+	[Fact]
+	public void UIButtonScaleWithoutHoverGrowsWhilePressedAndIgnoresHover()
+	{
+		new GameObject("UI Camera").AddComponent<Camera>().gameObject.AddComponent<UICamera>();
+		GameObject button = new GameObject("Button");
+		button.AddComponent<BoxCollider>();
+		button.AddComponent<UIButtonScaleWithoutHover>();
+		Host.Step();
+
+		Assert.True(UICamera.Press(button, new Vector2(100, 100)));
+		Host.Step(20);
+		Near(new Vector3(1.05f, 1.05f, 1.05f), button.transform.localScale);
+		UICamera.Release();
+		Host.Step(20);
+		button.SendMessage("OnHover", true);
+		Host.Step(20);
+
+		Near(Vector3.one, button.transform.localScale);
+	}
+
+	[Fact]
+	public void ScrollingWindowFadesEachSpriteOutInTurnThenStartsOver()
+	{
+		GameObject window = TestWorld.Inactive("Window");
+		UISprite[] sprites = new UISprite[3];
+		for (int i = 0; i < 3; i++)
+		{
+			sprites[i] = TestWorld.Inactive("Slide" + i, window.transform).AddComponent<UISprite>();
+			sprites[i].gameObject.SetActive(true);
+		}
+		UILabel caption = TestWorld.Inactive("Caption", sprites[1].transform).AddComponent<UILabel>();
+		caption.gameObject.SetActive(true);
+		window.AddComponent<ScrollingWindow>().Set("sprites", sprites).Set("waitTime", 1f);
+		window.SetActive(true);
+
+		Assert.Equal(new[] { 0, -2, -4, -1 }, new[] { sprites[0].depth, sprites[1].depth, sprites[2].depth, caption.depth });
+		Host.Step(100);
+		Assert.Equal(new[] { 0f, 1f, 1f }, new[] { sprites[0].alpha, sprites[1].alpha, sprites[2].alpha });
+		Host.Step(90);
+		Assert.Equal(new[] { 0f, 0f, 1f }, new[] { sprites[0].alpha, sprites[1].alpha, sprites[2].alpha });
+		Host.Step(90);
+		Assert.Equal(new[] { 1f, 1f, 1f }, new[] { sprites[0].alpha, sprites[1].alpha, sprites[2].alpha });
+	}
+
+	[Fact]
+	public void TransitionTweenPlaysAllItsTweensOnRealTime()
+	{
+		GameObject panel = TestWorld.Inactive("Panel");
+		UIWidget widget = panel.AddComponent<UIWidget>();
+		TweenPosition move = panel.AddComponent<TweenPosition>();
+		move.to = new Vector3(0, 100, 0);
+		TweenAlpha fade = panel.AddComponent<TweenAlpha>();
+		fade.from = 0f;
+		move.enabled = fade.enabled = false;
+		TransitionTween transition = panel.AddComponent<TransitionTween>();
+		panel.SetActive(true);
+		Time.timeScale = 0f;
+
+		transition.Tween(true, 0.5f);
+		Host.Step(31);
+		Near(new Vector3(0, 100, 0), panel.transform.localPosition);
+		Assert.Equal(1f, widget.alpha);
+		Assert.False(move.enabled);
+		transition.Tween(false);
+		Host.Step(15);
+		Near(new Vector3(0, 50, 0), panel.transform.localPosition);
+		transition.Tween(false, 0);
+
+		Near(Vector3.zero, panel.transform.localPosition);
+		Assert.Equal(0f, widget.alpha);
+	}
+
+	[Fact]
+	public void DelayerWaitsInFramesScaledAndRealSecondsAndForACondition()
+	{
+		System.Collections.Generic.List<string> fired = new System.Collections.Generic.List<string>();
+		bool ready = false;
+		Time.timeScale = 0f;
+		Delayer.DelayFrames(3, delegate { fired.Add("frames"); });
+		Delayer.DelaySeconds(0.5f, delegate { fired.Add("seconds"); });
+		Delayer.DelayRealSeconds(0.5f, delegate { fired.Add("real"); });
+		Delayer.WaitFor(delegate { return ready; }).Then(delegate { fired.Add("condition"); });
+
+		Host.Step(40);
+		ready = true;
+		Host.Step();
+		Time.timeScale = 1f;
+		Host.Step(40);
+
+		Assert.Equal(new[] { "frames", "real", "condition", "seconds" }, fired);
+	}
 }

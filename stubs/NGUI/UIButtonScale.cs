@@ -12,13 +12,13 @@ public class UIButtonScale : MonoBehaviour
 	public float duration = 0.2f;
 
 	Vector3 restScale;
-	bool started;
+	bool mStarted;
 
 	protected virtual void Start()
 	{
-		if (!started)
+		if (!mStarted)
 		{
-			started = true;
+			mStarted = true;
 			if (tweenTarget == null)
 			{
 				tweenTarget = transform;
@@ -36,7 +36,7 @@ public class UIButtonScale : MonoBehaviour
 	/// </summary>
 	protected virtual void OnDisable()
 	{
-		if (started && tweenTarget)
+		if (mStarted && tweenTarget)
 		{
 			TweenScale tween = tweenTarget.GetComponent<TweenScale>();
 			if (tween)
