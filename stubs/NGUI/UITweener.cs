@@ -66,13 +66,4 @@ public abstract class UITweener : MonoBehaviour
 	{
 		Play(false);
 	}
-
-	/// <summary>
-	/// Puts the tween back on the end it plays from.
-	/// </summary>
-	public void ResetToBeginning()
-	{
-		tweenFactor = direction > 0 ? 0f : 1f;
-		Sample(tweenFactor);
-	}
 }
