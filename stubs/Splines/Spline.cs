@@ -81,7 +81,8 @@ public class Spline : MonoBehaviour
 
 	public GameObject AddSplineNode()
 	{
-		GameObject node = new GameObject("SplineNode", typeof(SplineNode));
+		GameObject node = new GameObject("SplineNode");
+		node.AddComponent<SplineNode>();
 		node.transform.parent = transform;
 		return node;
 	}
