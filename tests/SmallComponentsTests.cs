@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -151,6 +152,31 @@ public class SmallComponentsTests
 		Assert.True(line[1].activeSelf);
 		Host.Step(3);
 		Assert.Equal(new[] { false, false, false }, Array.ConvertAll(line, g => g.activeSelf));
+	}
+
+	[Fact]
+	public void DelayerCallsBackAfterAFrameFramesSecondsAndRealSeconds()
+	{
+		List<string> calls = new List<string>();
+		Time.timeScale = 0.5f;
+
+		Delayer.DelayOneFrame(() => calls.Add("frame"));
+		Delayer.DelayFrames(3, () => calls.Add("3 frames"));
+		Delayer.DelaySeconds(0.5f, () => calls.Add("seconds"));
+		Delayer.DelayRealSeconds(0.5f, () => calls.Add("real seconds"));
+		Host.Step();
+		Assert.Equal(new[] { "frame" }, calls);
+		Host.Step(2);
+		Assert.Equal(new[] { "frame", "3 frames" }, calls);
+		Host.Step(27);
+		Assert.Equal(2, calls.Count);
+		Host.Step(2);
+		Assert.Equal(new[] { "frame", "3 frames", "real seconds" }, calls);
+		Host.Step(26);
+		Assert.Equal(3, calls.Count);
+		Host.Step(4);
+
+		Assert.Equal(new[] { "frame", "3 frames", "real seconds", "seconds" }, calls);
 	}
 
 	[Fact]
