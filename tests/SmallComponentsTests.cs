@@ -155,15 +155,17 @@ public class SmallComponentsTests
 	}
 
 	[Fact]
-	public void DelayerCallsBackAfterAFrameFramesSecondsAndRealSeconds()
+	public void DelayerCallsBackAfterAFrameFramesSecondsRealSecondsAndACondition()
 	{
 		List<string> calls = new List<string>();
+		bool ready = false;
 		Time.timeScale = 0.5f;
 
 		Delayer.DelayOneFrame(() => calls.Add("frame"));
 		Delayer.DelayFrames(3, () => calls.Add("3 frames"));
 		Delayer.DelaySeconds(0.5f, () => calls.Add("seconds"));
 		Delayer.DelayRealSeconds(0.5f, () => calls.Add("real seconds"));
+		Delayer.WaitFor(() => ready).Then(() => calls.Add("condition"));
 		Host.Step();
 		Assert.Equal(new[] { "frame" }, calls);
 		Host.Step(2);
@@ -172,11 +174,12 @@ public class SmallComponentsTests
 		Assert.Equal(2, calls.Count);
 		Host.Step(2);
 		Assert.Equal(new[] { "frame", "3 frames", "real seconds" }, calls);
-		Host.Step(26);
-		Assert.Equal(3, calls.Count);
+		ready = true;
+		Host.Step(25);
+		Assert.Equal(4, calls.Count);
 		Host.Step(4);
 
-		Assert.Equal(new[] { "frame", "3 frames", "real seconds", "seconds" }, calls);
+		Assert.Equal(new[] { "frame", "3 frames", "real seconds", "condition", "seconds" }, calls);
 	}
 
 	[Fact]
@@ -272,25 +275,5 @@ public class SmallComponentsTests
 
 		Near(Vector3.zero, panel.transform.localPosition);
 		Assert.Equal(0f, widget.alpha);
-	}
-
-	[Fact]
-	public void DelayerWaitsInFramesScaledAndRealSecondsAndForACondition()
-	{
-		System.Collections.Generic.List<string> fired = new System.Collections.Generic.List<string>();
-		bool ready = false;
-		Time.timeScale = 0f;
-		Delayer.DelayFrames(3, delegate { fired.Add("frames"); });
-		Delayer.DelaySeconds(0.5f, delegate { fired.Add("seconds"); });
-		Delayer.DelayRealSeconds(0.5f, delegate { fired.Add("real"); });
-		Delayer.WaitFor(delegate { return ready; }).Then(delegate { fired.Add("condition"); });
-
-		Host.Step(40);
-		ready = true;
-		Host.Step();
-		Time.timeScale = 1f;
-		Host.Step(40);
-
-		Assert.Equal(new[] { "frames", "real", "condition", "seconds" }, fired);
 	}
 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -61,6 +62,16 @@ namespace UnityEngine
 			return found;
 		}
 
+		// As Unity's serializer makes one: through the parameterless constructor, else without a constructor.
+		static object New(Type t)
+		{
+			if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			{
+				return Activator.CreateInstance(t, true);
+			}
+			return RuntimeHelpers.GetUninitializedObject(t);
+		}
+
 		// Null serialized fields get "", empty arrays and lists, and new [Serializable] instances.
 		internal static void ApplyDefaults(object target, int depth = 0)
 		{
@@ -80,7 +91,7 @@ namespace UnityEngine
 					}
 					else if (t.IsGenericType || (IsSerializableClass(t) && depth < MaxDepth))
 					{
-						value = Activator.CreateInstance(t, true);
+						value = New(t);
 					}
 					f.SetValue(target, value);
 				}
@@ -127,7 +138,7 @@ namespace UnityEngine
 			}
 			if (IsSerializableClass(t) || (t.IsValueType && t.IsDefined(typeof(SerializableAttribute), false)))
 			{
-				object copy = t.IsValueType ? value : Activator.CreateInstance(t, true);
+				object copy = t.IsValueType ? value : New(t);
 				foreach (FieldInfo f in Fields(t))
 				{
 					f.SetValue(copy, Copy(f.GetValue(value), map));
