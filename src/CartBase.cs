@@ -136,7 +136,7 @@ public class CartBase : MonoBehaviour {
 	private void OnEnable () {
 		// Re-picks the art and gadgets whenever the store shows the cart, as purchases may have
 		// changed.
-		if( GameManager.instance.CurrentState == GameState.Store ) {
+		if( GameManager.instance.CurrentState == GameManager.GameState.Menu ) {
 			SetCartArt(false);
 		}
 	}

@@ -63,7 +63,7 @@ public class SoundManager : MonoBehaviour
 	/// Returns without posting when a line for this character is already playing and interrupt is
 	/// false.
 	/// </summary>
-	public static void PlayDialog(string eventName, CartBase character, bool interrupt)
+	public static void PlayDialog(string eventName, CartBase character, bool interrupt = false)
 	{
 		if (character == null)
 		{

@@ -11,7 +11,7 @@ public class TempMusicHandler : MonoBehaviour {
 	void Update () {
 		// Volume is reapplied every frame, so inspector changes take effect immediately in either
 		// state.
-		if(GameManager.instance.CurrentState == GameState.Game)
+		if(GameManager.instance.CurrentState == GameManager.GameState.Ingame)
 		{
 			audio.volume = gameVolume;
 		}

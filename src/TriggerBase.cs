@@ -50,7 +50,7 @@ public class TriggerBase : MonoBehaviour
 	/// <summary>
 	/// Hides the renderers and plays the effect; subclasses decide whether pickup happens.
 	/// </summary>
-	public virtual bool TriggerEnter(Collider2D other)
+	public virtual bool TriggerEnter(Collider2D other = null)
 	{
 		for(int i = 0; i < renderers.Length; i++)
 		{
