@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-public class MissionHandler : MonoBehaviour {
+public partial class MissionHandler : MonoBehaviour {
 
 	[Serializable]
 	public class Mission
