@@ -47,7 +47,7 @@ public class AssetManager : MonoBehaviour
 
 	void Start()
 	{
-		// The menu shows its art from the first frame on.
+		// Loaded at once, so the art is there when the menu first shows.
 		LoadMenuArt(true);
 	}
 
