@@ -52,6 +52,12 @@ namespace UnityEngine
 					DestroyNow(go);
 				}
 			}
+			// What an OnDestroy made meanwhile goes too, so no singleton outlives the reset.
+			foreach (GameObject go in objects)
+			{
+				go.destroyed = true;
+				go.components.ForEach(c => c.destroyed = true);
+			}
 			objects.Clear();
 			behaviours.Clear();
 			pendingDestroy.Clear();
