@@ -3,8 +3,8 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 
-// A fresh engine world for each test, and the inspector's part: serialized fields set before the
-// object wakes up.
+// A fresh engine world for each test, and a serialized field read back (the example's Make.Set sets
+// them before the object wakes up).
 static class TestWorld
 {
 	public static void Reset()
@@ -33,12 +33,6 @@ static class TestWorld
 			}
 		}
 		throw new MissingFieldException(type.Name, name);
-	}
-
-	public static T Set<T>(this T target, string field, object value)
-	{
-		Field(target.GetType(), field).SetValue(target, value);
-		return target;
 	}
 
 	public static object Get(this object target, string field)
