@@ -53,7 +53,7 @@ public static class Track
 
 	public static Module GameStart()
 	{
-		return Module("Module_GameStart", "==========g=g=g=g=============");
+		return Module("Module_GameStart", "==========g=g=g=g==============g=g=g=g=============");
 	}
 
 	public static Module Tutorial()
