@@ -1,14 +1,168 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
-// The start: plays the engine's part. For now an empty world stepped until input ends or the game quits.
+// The start: plays the engine's part as the device would. It registers the splash scene (0) and the
+// game scene (1), loads the splash, and runs the typed commands of standard input, one a line (see
+// the README), stepping frames of 1/60 s. It ends at the end of input or when the game quits.
 public static class Program
 {
+	static readonly Vector2 center = new Vector2(Screen.width / 2, Screen.height / 2);
+	static int distance;
+
 	public static void Main()
 	{
 		Host.Reset();
-		while (!Host.QuitRequested && System.Console.ReadLine() != null)
+		Register();
+		Host.LoadScene(0);
+		string line;
+		while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
 		{
+			Command(line);
+		}
+	}
+
+	// Both scenes and what they load; the shown distance follows the game's distance updates.
+	public static void Register()
+	{
+		Host.RegisterScene(0, "Splash", Splash.Build);
+		GameScene.Register();
+		GameManager.onDistanceUpdate -= ShowDistance;
+		GameManager.onDistanceUpdate += ShowDistance;
+	}
+
+	static void ShowDistance(int d)
+	{
+		distance = d;
+	}
+
+	public static void Command(string line)
+	{
+		string[] words = line.Trim().Split(' ');
+		string name = string.Join(" ", words, 1, words.Length - 1);
+		switch (words[0])
+		{
+			case "frames":
+				for (int i = int.Parse(name); i > 0 && !Host.QuitRequested; i--)
+				{
+					Host.Step();
+				}
+				break;
+			case "press":
+				Press(name, Vector2.zero);
+				break;
+			case "drag":
+				Press(string.Join(" ", words, 1, words.Length - 3), new Vector2(float.Parse(words[words.Length - 2]), float.Parse(words[words.Length - 1])));
+				break;
+			case "tap":
+				UICamera.Press(null, Side(name));
+				Host.Step();
+				UICamera.Release();
+				Host.Step();
+				break;
+			case "key":
+				Host.SetKey(Key(name), true);
+				Host.Step();
+				Host.SetKey(Key(name), false);
+				Host.Step();
+				break;
+			case "hold":
+			case "release":
+				if (name == "left" || name == "right")
+				{
+					if (words[0] == "hold")
+					{
+						UICamera.Press(null, Side(name));
+					}
+					else
+					{
+						UICamera.Release();
+					}
+				}
+				else
+				{
+					Host.SetKey(Key(name), words[0] == "hold");
+				}
+				break;
+			case "show":
+				Show();
+				break;
+			default:
+				Console.WriteLine("unknown command: " + line);
+				break;
+		}
+	}
+
+	// A press and release on the active object of that name, dragged by drag in between if not zero.
+	static void Press(string name, Vector2 drag)
+	{
+		GameObject target = GameObject.Find(name);
+		if (target == null || target.GetComponent<Collider>() == null || !target.GetComponent<Collider>().enabled)
+		{
+			Console.WriteLine(target == null ? "no active object " + name : name + " takes no presses now");
+			return;
+		}
+		UICamera.Press(target, center);
+		Host.Step();
+		if (drag != Vector2.zero)
+		{
+			UICamera.Drag(drag);
 			Host.Step();
 		}
+		UICamera.Release();
+		Host.Step();
+	}
+
+	static Vector2 Side(string side)
+	{
+		return new Vector2(side == "left" ? Screen.width / 4 : Screen.width * 3 / 4, Screen.height / 2);
+	}
+
+	static KeyCode Key(string name)
+	{
+		return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+	}
+
+	// What the screen shows: the open panels, every visible label, and the game's state.
+	static void Show()
+	{
+		Console.WriteLine("-- " + Time.time.ToString("0.00") + " s");
+		GUIManager gui = GUIManager.instance;
+		if (gui != null)
+		{
+			List<string> open = new List<string>();
+			foreach (Transform panel in gui.transform.GetChild(0))
+			{
+				if (panel.gameObject.activeSelf && panel.GetComponent<UIPanel>() != null)
+				{
+					open.Add(panel.name);
+				}
+			}
+			Console.WriteLine("panels: " + string.Join(", ", open));
+		}
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+		{
+			if (label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.text) && Alpha(label.transform) > 0)
+			{
+				Console.WriteLine("  " + (label.name == "Label" ? label.transform.parent.name : label.name) + ": " + label.text.Replace("\n", " "));
+			}
+		}
+		if (gui != null)
+		{
+			Console.WriteLine("state " + GameManager.instance.CurrentState + ", score " + GameManager.instance.GetScore() + ", distance " + distance + ", gems " + SaveManager.instance.Gems);
+		}
+	}
+
+	// The alpha a widget is drawn with: its own times that of every widget and panel above it.
+	static float Alpha(Transform t)
+	{
+		float alpha = 1;
+		for (; t != null; t = t.parent)
+		{
+			UIWidget widget = t.GetComponent<UIWidget>();
+			UIPanel panel = t.GetComponent<UIPanel>();
+			alpha *= (widget != null ? widget.alpha : 1) * (panel != null ? panel.alpha : 1);
+		}
+		return alpha;
 	}
 }
