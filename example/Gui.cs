@@ -37,11 +37,12 @@ public static class Gui
 		fabric = audio;
 		missions = missionHandler;
 		manager = Make.Object("GUI", null).AddComponent<GUIManager>();
-		manager.transform.position = new Vector3(0, 1000, 0);
 		camera.SetParent(manager.transform, false);
 		manager.gameObject.AddComponent<InputManager>();
 		manager.Set("startPanel", "MenuPanel");
+		// The menu's carts (and the cutscene showing one) stand well above the track.
 		manager.cutsceneAnimator = Make.Add<Animator>("Cutscene", camera);
+		manager.cutsceneAnimator.transform.localPosition = new Vector3(0, 1000, 0);
 		Make.Object("Dwarf_Node", manager.cutsceneAnimator.transform);
 		Menu();
 		Ingame();
@@ -98,6 +99,7 @@ public static class Gui
 
 		dwarfSelector = Make.Add<DwarfSelector>("DwarfSelector", menu);
 		dwarfSelector.gameObject.AddComponent<BoxCollider>();
+		dwarfSelector.transform.localPosition = new Vector3(0, 1000, 0);
 		dwarfSelector.scrollParent = Make.Object("Dwarfs", dwarfSelector.transform).transform;
 		dwarfSelector.nameLabel = Label("DwarfName", menu, "");
 		dwarfSelector.cutsceneAnimator = manager.cutsceneAnimator;
@@ -251,7 +253,10 @@ public static class Gui
 		for (int i = 0; i < 3; i++)
 		{
 			AgeGateSelectable.TimeType type = (AgeGateSelectable.TimeType)i;
-			wheels[i] = Make.Add<UICenterOnChild>(type.ToString(), panel);
+			// A wheel shows its centre entry through a panel clipped to one entry's height.
+			UIPanel clip = Make.Add<UIPanel>(type + "Wheel", panel);
+			clip.baseClipRegion = new Vector4(0, 0, 200, 45);
+			wheels[i] = Make.Add<UICenterOnChild>(type.ToString(), clip.transform);
 			wheels[i].gameObject.AddComponent<BoxCollider>();
 			AgeGateSelectable entry = Label("Label", wheels[i].transform, "").gameObject.AddComponent<AgeGateSelectable>();
 			entry.type = type;

@@ -142,9 +142,9 @@ public static class Program
 		}
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{
-			if (label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.text) && Alpha(label.transform) > 0)
+			if (label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.text) && Visible(label.transform))
 			{
-				Console.WriteLine("  " + (label.name == "Label" ? label.transform.parent.name : label.name) + ": " + label.text.Replace("\n", " "));
+				Console.WriteLine("  " + (label.name.StartsWith("Label") ? label.transform.parent.name : label.name) + ": " + label.text.Replace("\n", " "));
 			}
 		}
 		if (gui != null)
@@ -153,16 +153,27 @@ public static class Program
 		}
 	}
 
-	// The alpha a widget is drawn with: its own times that of every widget and panel above it.
-	static float Alpha(Transform t)
+	// Whether a widget is drawn: its alpha times that of every widget and panel above it is above 0,
+	// and it lies within the clip region (centre x, y, width, height) of every clipping panel above it.
+	static bool Visible(Transform widget)
 	{
 		float alpha = 1;
-		for (; t != null; t = t.parent)
+		for (Transform t = widget; t != null; t = t.parent)
 		{
-			UIWidget widget = t.GetComponent<UIWidget>();
+			UIWidget w = t.GetComponent<UIWidget>();
 			UIPanel panel = t.GetComponent<UIPanel>();
-			alpha *= (widget != null ? widget.alpha : 1) * (panel != null ? panel.alpha : 1);
+			alpha *= w != null ? w.alpha : 1;
+			if (panel != null)
+			{
+				Vector4 clip = panel.baseClipRegion;
+				Vector3 p = t.InverseTransformPoint(widget.position);
+				alpha *= panel.alpha;
+				if (clip.z > 0 && (Mathf.Abs(p.x - clip.x) > clip.z / 2 || Mathf.Abs(p.y - clip.y) > clip.w / 2))
+				{
+					return false;
+				}
+			}
 		}
-		return alpha;
+		return alpha > 0;
 	}
 }
