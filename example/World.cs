@@ -46,11 +46,12 @@ public static class World
 		assets.sceneNames = environments;
 		assets.menuSceneName = MenuArt;
 
+		// The carts (made in CartManager's Awake) take GameManager.onStartGame ahead of the player, so a
+		// cart has its look when the player makes it playable.
+		cartManager = Make.Add<CartManager>("CartManager", null).Set("cartPrefabs", carts);
 		moduleManager = Modules();
 		player = Player();
 		cartCamera = MainCamera();
-
-		cartManager = Make.Add<CartManager>("CartManager", null).Set("cartPrefabs", carts);
 
 		GameObject flying = Make.Object("FlyingPickup", null);
 		flying.AddComponent<BoxCollider2D>().isTrigger = true;
