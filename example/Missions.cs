@@ -109,7 +109,7 @@ public static class Missions
 			m.requirements[0] = new MissionHandler.Mission.MissionPrerequisite();
 			m.requirements[0].alternatives = cart;
 		}
-		m.sprite = Make.Add<UISprite>(name, handler.transform);
+		m.sprite = Make.Add<UISprite>(name + "Icon", handler.transform);
 		m.sprite.spriteName = name;
 		return m;
 	}
