@@ -276,4 +276,25 @@ public class SmallComponentsTests
 		Near(Vector3.zero, panel.transform.localPosition);
 		Assert.Equal(0f, widget.alpha);
 	}
+
+	[Fact]
+	public void DynamicallyLoadedUISpriteDropsItsAtlasWhileDisabledAndLoadsItBack()
+	{
+		Play.Reset();
+		Play.Load(1);
+		GameObject atlas = TestWorld.Inactive("MenuAtlas");
+		atlas.AddComponent<UIAtlas>();
+		Host.RegisterResource("MenuAtlas", atlas);
+		GameObject go = TestWorld.Inactive("Logo");
+		UISprite sprite = go.AddComponent<UISprite>();
+		sprite.atlas = atlas.GetComponent<UIAtlas>();
+		go.AddComponent<DynamicallyLoadedUISprite>();
+		go.SetActive(true);
+
+		go.SetActive(false);
+		Assert.Null(sprite.atlas);
+		go.SetActive(true);
+
+		Assert.Same(atlas.GetComponent<UIAtlas>(), sprite.atlas);
+	}
 }

@@ -28,7 +28,7 @@ namespace UnityEngine
 			{
 				if (persistentDataPath == null)
 				{
-					persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SevenDwarfsCarts");
+					persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MineCarts");
 				}
 				return persistentDataPath;
 			}
