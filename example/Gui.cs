@@ -143,6 +143,7 @@ public static class Gui
 		special.specialPowerReadyLabelOffset = Make.Object("SpecialReadyOffset", special.transform);
 		Button<OnPressSpecial>("SpecialButton", hud, "Special");
 		manager.specialActiveSprite = Make.Add<UISprite>("SpecialActive", hud).gameObject;
+		Label("Label", manager.specialActiveSprite.transform, "Special ready!");
 		manager.specialTutorialTween = Tween<TweenPosition>(Make.Object("SpecialTutorialArrow", hud));
 
 		PauseButton pause = Button<PauseButton>("PauseButton", hud, "Pause");

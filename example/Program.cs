@@ -147,6 +147,13 @@ public static class Program
 				Console.WriteLine("  " + (label.name.StartsWith("Label") ? label.transform.parent.name : label.name) + ": " + label.text.Replace("\n", " "));
 			}
 		}
+		foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
+		{
+			if (slider.gameObject.activeInHierarchy && Visible(slider.transform))
+			{
+				Console.WriteLine("  " + slider.name + ": " + Mathf.RoundToInt(slider.value * 100) + "%");
+			}
+		}
 		if (gui != null)
 		{
 			Console.WriteLine("state " + GameManager.instance.CurrentState + ", score " + GameManager.instance.GetScore() + ", distance " + distance + ", gems " + SaveManager.instance.Gems);

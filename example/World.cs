@@ -114,43 +114,81 @@ public static class World
 	{
 		GameObject puff = Host.MakePrefab(Particles("Puff", null));
 
+		// Bashful's bull: five seconds, faster and invincible, alarms two and one second before the end.
 		CartBashful bashful = Cart<CartBashful>("Bashful");
 		GameObject bull = Sprite("SpecialRoot", bashful.transform);
 		bull.AddComponent<Animator>();
 		bashful.Set("normalRoot", bashful.transform.Find("Body")).Set("specialRoot", bull.transform).Set("specialAnimator", bull.GetComponent<Animator>())
 			.Set("softAlarmObject", Sprite("SoftAlarm", bashful.transform)).Set("hardAlarmObject", Sprite("HardAlarm", bashful.transform))
-			.Set("softAlarmTime", 3f).Set("hardAlarmTime", 1.5f).Set("bullLandCameraShake", Shake(0.2f)).Set("bullRunCameraShake", Shake(0.05f));
+			.Set("softAlarmTime", 2f).Set("hardAlarmTime", 1f).Set("bullLandCameraShake", Shake(0.2f)).Set("bullRunCameraShake", Shake(0.05f))
+			.Set("duration", 5f).Set("overrideMinimumSpeed", 16f).Set("overrideMaximumSpeed", 20f);
+		bashful.sounds = new CartBashful.Sounds
+		{
+			bullSpawn = "SFX/Bashful/BullSpawn", bullLoop = "SFX/Bashful/BullLoop", bullWarning = "SFX/Bashful/BullWarning",
+			stopBullWarning = "SFX/Bashful/StopBullWarning", bullEnd = "SFX/Bashful/BullEnd", stopBullLoop = "SFX/Bashful/StopBullLoop"
+		};
 
+		// Doc's helicopter: holding rises at up to 4 units a second (gravity turned upward), letting go
+		// falls at half gravity; after six seconds holding only glides down at 3 units a second.
 		CartDoc doc = Cart<CartDoc>("Doc");
-		doc.Set("sputterParticles", Particles("Sputter", doc.transform).GetComponent<ParticleSystem>());
+		doc.Set("sputterParticles", Particles("Sputter", doc.transform).GetComponent<ParticleSystem>()).Set("useFreeFlight", true).Set("duration", 6f)
+			.Set("overrideFlyGravity", -20f).Set("overrideGravity", 15f).Set("overrideMaxFallSpeed", 3f);
+		doc.sounds = new CartDoc.Sounds
+		{
+			helicopterBegins = "SFX/Doc/HelicopterBegins", helicopterUp = "SFX/Doc/HelicopterUp", helicopterDown = "SFX/Doc/HelicopterDown",
+			sputter = "SFX/Doc/Sputter", helicopterEnds = "SFX/Doc/HelicopterEnds"
+		};
 
+		// Dopey's companion rides ahead of the cart, fast enough to keep up; its collider takes the gems,
+		// rocks and chests it meets.
 		CartDopey dopey = Cart<CartDopey>("Dopey");
 		DopeySpecialCharacter companion = Make.Add<DopeySpecialCharacter>("DopeyCompanion", dopey.transform);
 		Sprite("Companion", companion.transform).AddComponent<Animator>();
-		companion.Set("landCameraShake", Shake(0.1f)).Set("deathCameraShake", Shake(0.3f));
+		companion.gameObject.AddComponent<BoxCollider2D>().center = new Vector2(0, 0.5f);
+		companion.gameObject.AddComponent<Rigidbody2D>();
+		companion.Set("landCameraShake", Shake(0.1f)).Set("deathCameraShake", Shake(0.3f)).Set("maximumSpeed", 30f).Set("jumpStrength", 12f).Set("gravity", 30f);
+		companion.sounds = new DopeySpecialCharacter.Sounds { jump = "SFX/Dopey/CompanionJump", land = "SFX/Dopey/CompanionLand", death = "SFX/Dopey/CompanionDeath", skate = "SFX/Dopey/CompanionSkate" };
 		// Out of play until the special sends it out (copies without the cart would ride on their own).
 		companion.gameObject.SetActive(false);
 		dopey.Set("dopeySpecialCharacter", companion);
+		dopey.sounds = new CartDopey.Sounds { spawnElephant = "SFX/Dopey/SpawnElephant" };
 
+		// Grumpy's goat hops a twentieth of a second a unit to each thing on screen and eats it.
 		CartGrumpy grumpy = Cart<CartGrumpy>("Grumpy");
 		GameObject goat = Sprite("Goat", grumpy.transform);
 		goat.AddComponent<Animator>();
 		grumpy.Set("goat", goat).Set("chestMask", (LayerMask)512).Set("burpCameraShake", Shake(0.3f))
 			.Set("jumpCurve", Curve(0, 0, 0.5f, 1, 1, 0)).Set("introScaleCurve", Curve(0, 0, 1, 1)).Set("eatCurve", Curve(0, 1, 1, 1)).Set("outroScaleCurve", Curve(0, 1, 1, 0))
-			.Set("moveTime", 0.2f).Set("eatGemTime", 0.1f).Set("eatRockTime", 0.3f).Set("eatEnemyTime", 0.3f).Set("eatChestTime", 0.4f).Set("eatFlyingGemTime", 0.2f);
+			.Set("moveTime", 0.05f).Set("eatGemTime", 0.1f).Set("eatRockTime", 0.3f).Set("eatEnemyTime", 0.3f).Set("eatChestTime", 0.4f).Set("eatFlyingGemTime", 0.2f);
+		grumpy.sounds = new CartGrumpy.Sounds
+		{
+			intro = "SFX/Grumpy/GoatIntro", eatLoop = "SFX/Grumpy/Eat", stopEat = "SFX/Grumpy/StopEat", jump = "SFX/Grumpy/GoatJump",
+			hiccup = "SFX/Grumpy/Hiccup", burpSmall = "SFX/Grumpy/BurpSmall", burpMedium = "SFX/Grumpy/BurpMedium", burpBig = "SFX/Grumpy/BurpBig"
+		};
 
+		// Happy's magnet pulls the gems within 4 units for five seconds.
 		CartHappy happy = Cart<CartHappy>("Happy");
-		happy.Set("magnetParticlePrefab", puff).Set("jewelMask", (LayerMask)(1 << 13));
+		happy.Set("magnetParticlePrefab", puff).Set("jewelMask", (LayerMask)(1 << 13)).Set("duration", 5f);
+		happy.sounds = new CartHappy.Sounds { song = "Music/HappySpecial" };
 
+		// Sleepy's dream: six seconds of floating, alarms two and one second before the end.
 		CartSleepy sleepy = Cart<CartSleepy>("Sleepy");
 		GameObject sleepwalk = Sprite("Sleepwalk", sleepy.transform);
 		sleepwalk.AddComponent<Animator>();
 		sleepy.Set("sleepwalkTransform", sleepwalk).Set("kartTransform", sleepy.transform.Find("Body").gameObject).Set("puffParticlesPrefab", puff)
 			.Set("softAlarmObject", Sprite("SoftAlarm", sleepy.transform)).Set("hardAlarmObject", Sprite("HardAlarm", sleepy.transform))
-			.Set("softAlarmTime", 3f).Set("hardAlarmTime", 1.5f);
+			.Set("softAlarmTime", 2f).Set("hardAlarmTime", 1f).Set("duration", 6f);
+		sleepy.sounds = new CartSleepy.Sounds
+		{
+			dreamStarts = "SFX/Sleepy/DreamStarts", dreamSong = "Music/SleepySpecial", stopDreamSong = "Music/StopSleepySpecial", jump = "SFX/Sleepy/Jump",
+			alarmTick = "SFX/Sleepy/AlarmTick", stopAlarmTick = "SFX/Sleepy/StopAlarmTick", alarmRing = "SFX/Sleepy/AlarmRing"
+		};
 
+		// Sneezy's sneeze: a second in which the cart stands still a moment, then shoots off at 26 units a
+		// second, slowing to 12.
 		CartSneezy sneezy = Cart<CartSneezy>("Sneezy");
-		sneezy.Set("speedCurve", Curve(0, 1, 1, 0)).Set("inAirGravityCurve", Curve(0, 0, 1, 1)).Set("sneezeCameraShake", Shake(0.3f));
+		sneezy.Set("speedCurve", Curve(0, 1.5f, 1, 0.6f)).Set("inAirGravityCurve", Curve(0, 0, 1, 1)).Set("sneezeCameraShake", Shake(0.3f));
+		sneezy.sounds = new CartSneezy.Sounds { sneeze = "SFX/Sneezy/Sneeze" };
 
 		CartBase[] all = { bashful, doc, dopey, grumpy, happy, sleepy, sneezy };
 		foreach (CartBase cart in all)
@@ -255,6 +293,25 @@ public static class World
 		d.jewelMask = 1 << 13;
 		d.speedDemonSpeed = Curve(0, 18, 1, 26);
 		d.parachuteFallSpeed = 3;
+		// The Magic Lens grows about half the gems it sees 8 units ahead to twice their size and five
+		// times their value; the Steam Engine pushes uphill; a landing after half a second in the air
+		// gets the Landing Boost, the full boost after a second; the Head Start flies at 30 units a
+		// second for the first 300 units, about 3 units above the track (the height eases toward the
+		// offset over the ease rate, 0.3 / (5 * 0.02)).
+		d.jewelGrowDistance = 8;
+		d.jewelGrowChancePerSecond = 5;
+		d.jewelSize = 2;
+		d.jewelGrowTime = 0.3f;
+		d.bigJewelValueMultiplier = 5;
+		d.steamEngineAcceleration = 15;
+		d.landBoostMinTime = 0.5f;
+		d.landBoostMaxTime = 1;
+		d.flyingX = 30;
+		d.flyingYAdjust = 5;
+		d.flyingYTurbulenceDist = 0.05f;
+		d.flyingYTurbulenceSpeed = 3;
+		d.flyingDistance = 300;
+		d.flyingYOffset = 0.3f;
 		return pc;
 	}
 

@@ -184,6 +184,10 @@ public class CartSleepy : CartBase
             {
                 softAlarmOn = true;
                 SoundManager.PlaySoundEvent(sounds.alarmTick);
+                if (softAlarmObject)
+                {
+                    softAlarmObject.SetActive(true);
+                }
             }
 
             if (!hardAlarmOn && f > 1f - hardAlarmTime / duration)

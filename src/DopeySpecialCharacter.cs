@@ -352,7 +352,7 @@ public class DopeySpecialCharacter : MonoBehaviour
         
         SoundManager.PlaySoundEvent("Dialog/Dopey/SpecialEnd");
         SoundManager.PlaySoundEvent(sounds.death);
-        SoundManager.PlaySoundEvent(sounds.skate);
+        SoundManager.StopSound(sounds.skate);
 		
 		Delayer.DelaySeconds(1.5f, delegate() {
 			isLiving = false;

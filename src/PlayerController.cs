@@ -1185,10 +1185,9 @@ public class PlayerController: MonoBehaviour {
 			if(followingCart) {
 				followingCart.GadgetAnimation(landingBoostID, 0);
 			}
-			// The boost grows with time in the air past landBoostMinTime. The lerp divides by
-			// landBoostMaxTime rather than by the span, so with the defaults (min 1, max 2, boost
-			// 3 to 6) the longest air time of 2 s gives a fraction of 0.5 and a boost of 4.5.
-			currentSpeed += Mathf.Lerp(iapData.landBoostMinBoost, iapData.landBoostMaxBoost, (timeSinceGrounded - iapData.landBoostMinTime)/(iapData.landBoostMaxTime));
+			// The boost grows with time in the air past landBoostMinTime, from the minimum boost to
+			// the maximum at landBoostMaxTime (the longest time counted).
+			currentSpeed += Mathf.Lerp(iapData.landBoostMinBoost, iapData.landBoostMaxBoost, (timeSinceGrounded - iapData.landBoostMinTime)/(iapData.landBoostMaxTime - iapData.landBoostMinTime));
 			// Clamped to absoluteMaxSpeed and stored in temporarySpeed, so MaximumSpeed lets this
 			// burst exceed the curve's maximum until the speed drops back below it.
 			currentSpeed = Mathf.Clamp(currentSpeed, 0, absoluteMaxSpeed);
