@@ -19,7 +19,6 @@ namespace Fabric
 		private readonly Dictionary<string, string> switches = new Dictionary<string, string>();
 		private readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
 		private readonly List<string> posted = new List<string>();
-		private bool allPaused;
 
 		// The device is made on first use when the scene holds none.
 		public static EventManager Instance
@@ -102,7 +101,7 @@ namespace Fabric
 		/// <summary>Started, not stopped or ended, and paused by itself or with the whole device.</summary>
 		public bool IsPaused(string eventName)
 		{
-			return Sounding(eventName) && (allPaused || paused.Contains(eventName));
+			return Sounding(eventName) && paused.Contains(eventName);
 		}
 
 		/// <summary>The switch last set on the event, or null.</summary>
@@ -121,11 +120,15 @@ namespace Fabric
 			return value;
 		}
 
-		// FabricManager.Pause: pausing holds every sound; resuming lets every paused sound go on.
+		// FabricManager.Pause: pausing holds every sound playing (one started later plays); resuming
+		// lets every paused sound go on.
 		internal void Pause(bool pause)
 		{
-			allPaused = pause;
-			if (!pause)
+			if (pause)
+			{
+				paused.UnionWith(playing.Keys);
+			}
+			else
 			{
 				paused.Clear();
 			}
