@@ -299,8 +299,6 @@ public class ScrollView : MonoBehaviour
 					GUIManager.instance.Freeze(false);
 					lastVel = vel = 0;
 					scrollParent.position = new Vector3(Mathf.Round(scrollParent.position.x / itemSpacing) * itemSpacing, scrollParent.position.y, scrollParent.position.z);
-					
-					targetIndex = -1;
 				}
 			}
 		}
