@@ -199,7 +199,6 @@ public static class Gui
 		output.currentEnvLabel = Label("CurrentEnvironment", debugPanel.transform, "");
 		output.nextEnvLabel = Label("NextEnvironment", debugPanel.transform, "");
 		output.debugPanel = debugPanel;
-		debugPanel.SetActive(false);
 		Button<DebugButton>("DebugButton", panel, "").debugPanel = debugPanel;
 
 		GameObject achievement = Make.Object("Achievement", null);

@@ -28,9 +28,8 @@ public class DebugButton : MonoBehaviour {
 	{
 		if(!isDown) return;
 
-        // The panel is set from the flag before it flips, so it shows when the flag turns false.
-        debugPanel.SetActive(DebugOutput.showDebug);
         DebugOutput.showDebug = !DebugOutput.showDebug;
+        debugPanel.SetActive(DebugOutput.showDebug);
 
 		
 		if(DebugOutput.showDebug)
