@@ -1113,7 +1113,7 @@ public class GUIManager : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.S))
         {
-            if (showingShopBanner)
+            if (!showingShopBanner)
             {
                 StartCoroutine(ShowShopBanner());
             } else {
