@@ -38,8 +38,8 @@ public static class GameScene
 		World.cartManager.dwarfSelector = Gui.dwarfSelector;
 	}
 
-	// The audio hierarchy: the groups the settings mute, and under "VO/GamePlayDialog" a group with
-	// its line player for each dwarf.
+	// The audio hierarchy: the groups the settings mute (the music with its source, turned down during
+	// a run), and under "VO/GamePlayDialog" a group with its line player for each dwarf.
 	static Transform Audio()
 	{
 		Transform audio = Make.Add<FabricManager>("Audio", null).transform;
@@ -47,6 +47,11 @@ public static class GameScene
 		{
 			Make.Add<GroupComponent>(group, audio);
 		}
+		GameObject music = audio.Find("Music").gameObject;
+		music.AddComponent<AudioSource>();
+		TempMusicHandler volume = music.AddComponent<TempMusicHandler>();
+		volume.menuVolume = 1;
+		volume.gameVolume = 0.5f;
 		Transform dialog = Make.Add<GroupComponent>("GamePlayDialog", audio.Find("VO")).transform;
 		foreach (string dwarf in Dwarfs)
 		{

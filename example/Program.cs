@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Fabric;
 using UnityEngine;
 
 // The start: plays the engine's part as the device would. It registers the splash scene (0) and the
@@ -123,7 +124,8 @@ public static class Program
 		return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
 	}
 
-	// What the screen shows: the open panels, every visible label, and the game's state.
+	// What the screen shows: the open panels, every visible label, the game's state and the dwarf riding;
+	// then what is heard.
 	static void Show()
 	{
 		Console.WriteLine("-- " + Time.time.ToString("0.00") + " s");
@@ -150,7 +152,43 @@ public static class Program
 		if (gui != null)
 		{
 			Console.WriteLine("state " + GameManager.instance.CurrentState + ", score " + GameManager.instance.GetScore() + ", distance " + distance + ", gems " + SaveManager.instance.Gems);
+			if (PlayerController.Instance.IsPlaying())
+			{
+				Console.WriteLine("riding " + PlayerController.Instance.ActiveCart.niceName);
+			}
 		}
+		Sound();
+	}
+
+	// What the audio device plays (sound effects left out) and holds paused, the muted groups, and the
+	// audio sources (whether they play, their volume if not full).
+	static void Sound()
+	{
+		List<string> playing = new List<string>();
+		List<string> paused = new List<string>();
+		for (int i = 0; FabricManager.Instance != null && i < EventManager.Instance.Posted.Count; i++)
+		{
+			string sound = EventManager.Instance.Posted[i];
+			List<string> list = EventManager.Instance.IsPaused(sound) ? paused : playing;
+			if (!sound.StartsWith("SFX/") && (EventManager.Instance.IsPlaying(sound) || EventManager.Instance.IsPaused(sound)) && !list.Contains(sound))
+			{
+				list.Add(sound);
+			}
+		}
+		List<string> muted = new List<string>();
+		foreach (GroupComponent group in UnityEngine.Object.FindObjectsOfType<GroupComponent>())
+		{
+			if (group.Mute)
+			{
+				muted.Add(group.name);
+			}
+		}
+		List<string> sources = new List<string>();
+		foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+		{
+			sources.Add(source.name + (source.isPlaying ? " playing" : "") + (source.volume != 1 ? " at " + source.volume : ""));
+		}
+		Console.WriteLine("sound: " + string.Join(", ", playing) + "; paused: " + string.Join(", ", paused) + "; muted: " + string.Join(", ", muted) + "; sources: " + string.Join(", ", sources));
 	}
 
 	// Whether a widget is drawn: its alpha times that of every widget and panel above it is above 0,
