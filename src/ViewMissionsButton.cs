@@ -9,6 +9,7 @@ public class ViewMissionsButton : MonoBehaviour {
 	public float outTime = 0.2f;
 
 	public void OnPress( bool isDown ) {
+		if(!isDown) return;
 		StartCoroutine(ViewMissions());
     }
 
