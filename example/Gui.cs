@@ -171,6 +171,17 @@ public static class Gui
 		back.time = 0.3f;
 		Button<RestartGameButton>("RestartGameButton", panel, "Restart");
 		Button<QuitToMenuButton>("QuitToMenuButton", panel, "Menu");
+		// The current missions, shown only during a run, when every slot holds one.
+		for (int i = 0; i < 3; i++)
+		{
+			MissionVisual visual = Make.Add<MissionVisual>("MissionVisual" + i, panel);
+			visual.missionIndex = i;
+			visual.missionDescription = Label("PauseMission" + i, visual.transform, "");
+			visual.rewardLabel = Label("PauseReward" + i, visual.transform, "");
+			visual.missionIcon = Make.Add<UISprite>("PauseIcon" + i, visual.transform);
+			visual.completedIcon = Make.Add<UISprite>("PauseDone" + i, visual.transform);
+			visual.completedIcon.spriteName = "Done";
+		}
 	}
 
 	static void Settings()
@@ -205,7 +216,7 @@ public static class Gui
 		GameObject achievement = Make.Object("Achievement", null);
 		achievement.SetActive(false);
 		Label("Description", achievement.transform, "");
-		Make.Add<UISprite>("Checked", achievement.transform);
+		Make.Add<UISprite>("Checked", achievement.transform).spriteName = "Checked";
 		Make.Add<UISprite>("TrophyIcon", achievement.transform);
 		Host.MakePrefab(achievement);
 		AchievementList list = Make.Add<AchievementList>("Achievements", panel);

@@ -140,11 +140,18 @@ public static class Program
 			}
 			Console.WriteLine("panels: " + string.Join(", ", open));
 		}
-		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+		foreach (UIWidget widget in UnityEngine.Object.FindObjectsOfType<UIWidget>())
 		{
-			if (label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.text) && Visible(label.transform))
+			UILabel label = widget as UILabel;
+			if (label != null && label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.text) && Visible(label.transform))
 			{
 				Console.WriteLine("  " + (label.name.StartsWith("Label") ? label.transform.parent.name : label.name) + ": " + label.text.Replace("\n", " "));
+			}
+			// A sprite of the GUI that names its picture: "name [picture]".
+			UISprite sprite = widget as UISprite;
+			if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName) && gui != null && sprite.transform.root == gui.transform && Visible(sprite.transform))
+			{
+				Console.WriteLine("  " + sprite.name + " [" + sprite.spriteName + "]");
 			}
 		}
 		if (gui != null)
