@@ -56,9 +56,10 @@ public static class Track
 		return Module("Module_GameStart", "==========g=g=g=g==============g=g=g=g=============");
 	}
 
+	// 't': a tutorial trigger, stopping the ride before a gap until the player taps (or presses Space).
 	public static Module Tutorial()
 	{
-		return Module("Module_Tutorial", "======g=g=g=g======g=g=g=g=====");
+		return Module("Module_Tutorial", "======g=g=g=g==t  ==g=g=g=g=====");
 	}
 
 	public static Module Transition()
@@ -134,6 +135,9 @@ public static class Track
 					break;
 				case 'x':
 					Marker<PooledObjectPosTreasureChest>("Chest", root.transform, at).Set("spline", rail);
+					break;
+				case 't':
+					Marker<TutorialTrigger>("TutorialTrigger", root.transform, at).gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
 					break;
 				case 's':
 					EnvironmentSwitchTrigger trigger = Marker<EnvironmentSwitchTrigger>("EnvironmentSwitch", root.transform, at);
