@@ -9,7 +9,7 @@ public static class Missions
 		MissionHandler.Mission[] missions = new MissionHandler.Mission[]
 		{
 			// 0: GameManager.AddScore, gems scored (doubled with Double Gems)
-			Entry(handler, "Gems", "Collect 100 gems in one run", 100, 50, true),
+			Entry(handler, "Gems", "Collect 30 gems in one run", 30, 50, true),
 			// 1: TaskType.Kill, an enemy knocked out (ObstacleSplineMovement)
 			Entry(handler, "Kill", "Knock out an enemy", 1, 50, true),
 			// 2: IAPButton, an item bought for gems
@@ -57,7 +57,7 @@ public static class Missions
 		handler.achievements = new MissionHandler.Mission[]
 		{
 			// 0: GameManager.DeathRoutine, the final score of a run
-			Entry(handler, "Score", "Score 500 in one run", 500, 0, true),
+			Entry(handler, "Score", "Score 40 in one run", 40, 0, true),
 			// 1: Mission.Complete, one unit a mission index (inactive ones are set at load)
 			Entry(handler, "AllMissions", "Complete every mission", missions.Length, 0, false),
 			// 2: PlayerController.StartGame, one unit a gadget ridden with (Spike Wheels 0 ... Jumping Jello 8)
