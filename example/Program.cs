@@ -168,7 +168,8 @@ public static class Program
 			Console.WriteLine("state " + GameManager.instance.CurrentState + ", score " + GameManager.instance.GetScore() + ", distance " + distance + ", gems " + SaveManager.instance.Gems);
 			if (PlayerController.Instance.IsPlaying())
 			{
-				Console.WriteLine("riding " + PlayerController.Instance.ActiveCart.niceName);
+				PlayerController player = PlayerController.Instance;
+				Console.WriteLine("riding " + player.ActiveCart.niceName + ", speed " + player.GetVelocity().x.ToString("0.0") + ", height " + player.transform.position.y.ToString("0.0"));
 			}
 		}
 		Sound();

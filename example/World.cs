@@ -180,7 +180,7 @@ public static class World
 			.Set("softAlarmTime", 2f).Set("hardAlarmTime", 1f).Set("duration", 6f);
 		sleepy.sounds = new CartSleepy.Sounds
 		{
-			dreamStarts = "SFX/Sleepy/DreamStarts", dreamSong = "Music/SleepySpecial", stopDreamSong = "Music/StopSleepySpecial", jump = "SFX/Sleepy/Jump",
+			dreamStarts = "SFX/Sleepy/DreamStarts", dreamSong = "SFX/Sleepy/DreamSong", stopDreamSong = "SFX/Sleepy/StopDreamSong", jump = "SFX/Sleepy/Jump",
 			alarmTick = "SFX/Sleepy/AlarmTick", stopAlarmTick = "SFX/Sleepy/StopAlarmTick", alarmRing = "SFX/Sleepy/AlarmRing"
 		};
 
