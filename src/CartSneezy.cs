@@ -102,6 +102,12 @@ public class CartSneezy : CartBase
 			yield return new WaitForFixedUpdate();
 		}
 		
+		// A sneeze cancelled before it let the world go (the run ended) lets it go now.
+		if(!shakeStarted)
+		{
+			FreezeWorld(false);
+			plyc.OverridePlayerController(false, false);
+		}
 		plyc.ResetOverrideValues();
 		
 		// Invincibility holds until the cart touches ground again, or until the move is cancelled.
