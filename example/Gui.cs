@@ -83,6 +83,7 @@ public static class Gui
 		manager.anim.menuTotalGemsCounter = Label("TotalGems", menu, "0").gameObject.AddComponent<GemCounter>();
 		manager.anim.menuRecordLabel = Label("Record", menu, "").gameObject.AddComponent<RecordKeeper>();
 		manager.anim.gameOverGemsLabel = Label("GameOverGems", menu, "");
+		manager.anim.gameOverGemsLabel.gameObject.AddComponent<ScoreLabelSubscriber>().Set("prefix", "").Set("suffix", " gems");
 		manager.anim.gameOverDistanceLabel = Make.Add<UIWidget>("GameOverDistance", menu);
 		Label("LastDistance", manager.anim.gameOverDistanceLabel.transform, "").gameObject.AddComponent<DistanceLabelSubscriber>();
 		AnimationCurve rise = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));

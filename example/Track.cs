@@ -1,9 +1,11 @@
 using UnityEngine;
 
 // The track modules as prefabs, each drawn as a row of characters, two units of track a character:
-// '=' rail, ' ' gap, '\' and '/' rail going one unit down or up, and on the rail: 'g' gem, 'c' cart
-// pickup, 'r' rock, 'e' enemy, 'x' chest, 's' the environment switch. Every module starts and ends on
-// a rail, so the rail runs on into the next module; things come from the pools named like their markers.
+// '=' rail, ' ' gap, '\' and '/' rail going one unit down or up, '-' a rail that falls once ridden
+// (between gaps), and on the rail: 'g' gem, 'c' cart pickup, 'r' rock, 'e' enemy, 'x' chest, 's' the
+// environment switch, 'n' where taps are ignored, 'o' and 'O' the camera looking further ahead and
+// back, 'l' a lamp (art from the environment). Every module starts and ends on a rail, so the rail
+// runs on into the next module; things come from the pools named like their markers.
 public static class Track
 {
 	const float Unit = 2f;
@@ -14,10 +16,10 @@ public static class Track
 	{
 		new[]
 		{
-			"====g=g=g========  =======g=g=g==========",
-			"========c===========r============g=g=====",
-			"===g=g=g======r=========g=g======  ======",
-			"=====g=g====  =====g=g=====r=============",
+			"==c=g=g=g==e==  ---  =====g=g=g==========",
+			"===l====c======e====r============g=g=====",
+			"==c=g=g=g=====r=====e===g=g======  ======",
+			"==c==g=g====  =====g=g==e==r=============",
 		},
 		new[]
 		{
@@ -39,21 +41,21 @@ public static class Track
 	{
 		new[]
 		{
-			new[] { "====\\\\\\\\====g=g=g===  ===////=======", "=====g=g=====r=====g=g=====  =====" },
+			new[] { "==c=\\\\\\\\==e=g=g=g===  ===////=======", "==c==g=g=====r=====g=g==e==  =====" },
 			new[] { "=====x=====g=g===e======   ===g=g=", "===\\\\\\\\==c====r======   ===////==" },
 			new[] { "==e===   ==r==\\\\\\\\\\==x===   ==/////==", "=====r===e===   ====r====   ===e===" },
 		},
 		new[]
 		{
-			new[] { "======g=g=g====  ====/////====\\\\\\\\\\===", "===g=g=g=====r========g=g=g====" },
-			new[] { "===e=====g=g=g====   ====x=======", "=====c====\\\\\\\\\\====   ====r====" },
+			new[] { "==c===g=g=g==e==  ====/////====\\\\\\\\\\===", "==c=g=g=g=====r=====e==g=g=g====" },
+			new[] { "===e=====g=g=g==  ----  ==x=======", "=====c====\\\\\\\\\\====   ====r====" },
 			new[] { "===x====   ==e===r===   ===e===", "==////===   ===r==e====   ==\\\\\\\\==" },
 		},
 	};
 
 	public static Module GameStart()
 	{
-		return Module("Module_GameStart", "==========g=g=g=g==============g=g=g=g=============");
+		return Module("Module_GameStart", "nnnnnnnnnng=g=g=g=====l=====o\\\\\\\\=====O==g=g=g=g=l=x===");
 	}
 
 	public static Module Tutorial()
@@ -63,12 +65,12 @@ public static class Track
 
 	public static Module Transition()
 	{
-		return Module("Module00_End_Mines", "==========s===================");
+		return Module("Module00_End_Mines", "=====l====s==========l========");
 	}
 
 	public static Module Start(string environment)
 	{
-		return Module("Module_Start_" + environment, "======g=g=g=========");
+		return Module("Module_Start_" + environment, "===l==g=g=g=========");
 	}
 
 	// Level 0..2: the modules every environment shares.
@@ -135,6 +137,28 @@ public static class Track
 				case 'x':
 					Marker<PooledObjectPosTreasureChest>("Chest", root.transform, at).Set("spline", rail);
 					break;
+				case 'n':
+					if (i == 0 || layout[i - 1] != 'n')
+					{
+						int length = 1;
+						while (i + length < layout.Length && layout[i + length] == 'n')
+						{
+							length++;
+						}
+						GameObject zone = Make.Add<NoInputZone>("NoInputZone", root.transform).gameObject;
+						zone.transform.localPosition = new Vector3((i + length / 2f) * Unit, heights[i], 0);
+						BoxCollider2D area = zone.AddComponent<BoxCollider2D>();
+						area.isTrigger = true;
+						area.size = new Vector2(length * Unit, 20);
+					}
+					break;
+				case 'o':
+				case 'O':
+					Marker<PooledObjectPosition>(layout[i] == 'o' ? "CameraOffset" : "CameraReset", root.transform, at);
+					break;
+				case 'l':
+					Marker<PooledArtObject>("Lamp", root.transform, at + 2 * Vector3.up);
+					break;
 				case 's':
 					EnvironmentSwitchTrigger trigger = Marker<EnvironmentSwitchTrigger>("EnvironmentSwitch", root.transform, at);
 					BoxCollider2D box = trigger.gameObject.AddComponent<BoxCollider2D>();
@@ -153,7 +177,8 @@ public static class Track
 		return root.GetComponent<Module>();
 	}
 
-	// The rail from character first to the next gap: a spline with a node wherever its slope changes.
+	// The rail from character first to the next gap: a spline with a node wherever its slope changes;
+	// a falling rail has a node at every character, each inner one on a support that falls with it.
 	static ModuleSpline Rail(Transform module, string layout, float[] heights, int first)
 	{
 		GameObject go = Make.Object("Rail", module);
@@ -166,7 +191,7 @@ public static class Track
 		}
 		for (int k = first; k <= last; k++)
 		{
-			if (k == first || k == last || Slope(layout[k - 1]) != Slope(layout[k]))
+			if (k == first || k == last || Slope(layout[k - 1]) != Slope(layout[k]) || layout[first] == '-')
 			{
 				Make.Add<SplineNode>("Node", go.transform).transform.localPosition = new Vector3(k * Unit, heights[k], 0);
 			}
@@ -174,6 +199,23 @@ public static class Track
 		go.AddComponent<MeshRenderer>();
 		ModuleSpline rail = go.AddComponent<ModuleSpline>();
 		rail.GenerateCollider(1);
+		if (layout[first] == '-')
+		{
+			Transform[] supports = new Transform[last - first - 1];
+			for (int k = 0; k < supports.Length; k++)
+			{
+				supports[k] = Make.Object("Support", go.transform).transform;
+				supports[k].localPosition = new Vector3((first + k + 1) * Unit, heights[first] - 1, 0);
+				supports[k].gameObject.AddComponent<SpriteRenderer>();
+			}
+			GameObject dust = World.Prefab("Dust");
+			dust.AddComponent<ParticleSystem>();
+			SplineFallScript fall = go.AddComponent<SplineFallScript>();
+			fall.fallingSupports = supports;
+			fall.particlePrefab = Host.MakePrefab(dust);
+			fall.normalFallAcceleration = 4;
+			fall.breakFallAcc = 2;
+		}
 		return rail;
 	}
 

@@ -310,7 +310,7 @@ public static class World
 	}
 
 	// An environment scene: its rail material, the transition it plays, a background of one parallax
-	// layer, all under its EnvironmentScene.
+	// layer and the art the modules' markers borrow (a lamp), all under its EnvironmentScene.
 	static void Environment(string name)
 	{
 		EnvironmentScene scene = Make.Add<EnvironmentScene>(name, null);
@@ -324,6 +324,7 @@ public static class World
 		GameObject hills = Sprite(name + " hills", layer.transform);
 		Child("StartPosition", hills.transform, -10);
 		Child("EndPosition", hills.transform, 10);
+		Sprite("Lamp", scene.transform);
 	}
 
 	// The "PoolManager" resource: a pool for each kind of thing the modules' markers name.
@@ -336,7 +337,20 @@ public static class World
 		Pool(root, Rock(), 12);
 		Pool(root, Enemy(), 8);
 		Pool(root, Chest(), 6);
+		Pool(root, CameraTrigger<TriggerSetCameraOffset>("CameraOffset").Set("offset", new Vector2(8, 0)).Set("setY", false).GetComponent<PooledBase>(), 4);
+		Pool(root, CameraTrigger<TriggerResetCameraOffset>("CameraReset").Set("resetY", false).GetComponent<PooledBase>(), 4);
 		return root;
+	}
+
+	// A trigger across the track that moves the camera's offset, taken from a pool so it is armed again
+	// each time its module is placed.
+	static T CameraTrigger<T>(string name) where T : TriggerBase
+	{
+		GameObject go = Prefab(name);
+		Trigger(go, 1, 40).center = Vector2.zero;
+		T trigger = go.AddComponent<T>();
+		go.AddComponent<PooledTriggerBase>();
+		return trigger;
 	}
 
 	static void Pool(GameObject manager, PooledBase prefab, int size)

@@ -60,6 +60,7 @@ public class CartCamera : MonoBehaviour {
 	void Awake(){
 		GameManager.onPostStartGame += StartGame;
 		mInstance = this;
+		initialOffset = offset;
 		
 		ResetPosition();
 	}
@@ -79,7 +80,7 @@ public class CartCamera : MonoBehaviour {
 		shaking = false;
 		alwaysGrounded = true;
 	
-		initialOffset = Vector3.zero;
+		offset = initialOffset;
 		if(targetTransform != null)
 			initialPosition = Vector3.zero;
 		
@@ -108,9 +109,9 @@ public class CartCamera : MonoBehaviour {
 			// the motion is left.
 			velocity *= Mathf.Pow(0.2f, Time.fixedDeltaTime);
 		} else {
-			// The speed fraction is (x - min) / max, not divided by the range; Lerp clamps it to
-			// 0..1. With min 10 and max 30, a speed of 25 gives 0.5.
-			float orthographicSizeTarget = Mathf.Lerp(slowZoom, fastZoom, (playerController.GetVelocity().x - speedLimitMinForZoom)/speedLimitMaxForZoom);
+			// The speed fraction is (x - min) / (max - min); Lerp clamps it to 0..1. With min 10 and
+			// max 30, a speed of 25 gives 0.75.
+			float orthographicSizeTarget = Mathf.Lerp(slowZoom, fastZoom, (playerController.GetVelocity().x - speedLimitMinForZoom)/(speedLimitMaxForZoom - speedLimitMinForZoom));
 			camera.orthographicSize = Mathf.Lerp(camera.orthographicSize, orthographicSizeTarget, Time.fixedDeltaTime * cameraZoomSpeed);
 			Vector3 previousPosition = transform.position; 
 			if(playerController != null){

@@ -56,6 +56,7 @@ public class EnvironmentScene : MonoBehaviour
 				
 				// The clone is made from the oldest piece still in use.
 				free.Add ( ((GameObject)GameObject.Instantiate(used[0].gameObject)).transform);
+				free[0].name = name;
 			}
 			
 			Transform t = free[0];
@@ -170,8 +171,7 @@ public class EnvironmentScene : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Does nothing once Destroy has cleared the pools; pieces are matched by name, so renamed
-	/// clones are not returned.
+	/// Does nothing once Destroy has cleared the pools; pieces are matched by name.
 	/// </summary>
 	public void FreeSprite(Transform sr)
 	{

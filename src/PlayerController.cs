@@ -1846,11 +1846,11 @@ public class PlayerController: MonoBehaviour {
 		if(activeCart is CartDopey) {
 			SoundManager.PlaySwitchEvent(sounds.jump, "DopeyCartJump");
 			SoundManager.PlaySwitchEvent(sounds.land, "DopeyCartLand");
-			SoundManager.PlaySwitchEvent(sounds.rail, "sfx_7D_General_cart_lp");
+			SoundManager.PlaySwitchEvent(sounds.rail, "sfx_7D_General_Dopey_cart_lp");
 		} else {
 			SoundManager.PlaySwitchEvent(sounds.jump, "GeneralCartJump");
 			SoundManager.PlaySwitchEvent(sounds.land, "GeneralCartLand");
-			SoundManager.PlaySwitchEvent(sounds.rail, "sfx_7D_General_Dopey_cart_lp");
+			SoundManager.PlaySwitchEvent(sounds.rail, "sfx_7D_General_cart_lp");
 		}
 	}
 

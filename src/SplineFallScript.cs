@@ -93,8 +93,8 @@ public class SplineFallScript : MonoBehaviour
                 // Flips sign per support so neighbouring supports drift and spin in opposite
                 // directions.
                 alternator *= -1;
-                // alternator / 2 is integer division and evaluates to 0 for values of 1 and -1.
-                t.Translate(new Vector3(alternator / 2, -1.8f, 0) * fallSpeed * Time.fixedDeltaTime, Space.World);
+                // Half a unit sideways for every 1.8 down, to alternating sides.
+                t.Translate(new Vector3(alternator / 2f, -1.8f, 0) * fallSpeed * Time.fixedDeltaTime, Space.World);
                 t.Rotate(new Vector3(0,0, alternator * rotationSpeed)*Time.fixedDeltaTime);
             }
 
