@@ -123,7 +123,8 @@ public static class Program
 		return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
 	}
 
-	// What the screen shows: the open panels, every visible label, and the game's state.
+	// What the screen shows: the open panels, every visible label, the game's state, and during a run
+	// the environment, the module under the cart and the front cart.
 	static void Show()
 	{
 		Console.WriteLine("-- " + Time.time.ToString("0.00") + " s");
@@ -150,6 +151,11 @@ public static class Program
 		if (gui != null)
 		{
 			Console.WriteLine("state " + GameManager.instance.CurrentState + ", score " + GameManager.instance.GetScore() + ", distance " + distance + ", gems " + SaveManager.instance.Gems);
+		}
+		if (PlayerController.Instance != null && PlayerController.Instance.IsPlaying())
+		{
+			PlayerController player = PlayerController.Instance;
+			Console.WriteLine("ride: " + AssetManager.instance.CurrentEnvironment.name + ", module " + player.GetCurrentModule().name + ", cart " + player.ActiveCart.niceName);
 		}
 	}
 
