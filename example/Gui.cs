@@ -199,6 +199,7 @@ public static class Gui
 		output.currentEnvLabel = Label("CurrentEnvironment", debugPanel.transform, "");
 		output.nextEnvLabel = Label("NextEnvironment", debugPanel.transform, "");
 		output.debugPanel = debugPanel;
+		Button<PurchaseGemsButton>("PurchaseGemsButton", debugPanel.transform, "+1000 gems").gemAmount = 1000;
 		debugPanel.SetActive(false);
 		Button<DebugButton>("DebugButton", panel, "").debugPanel = debugPanel;
 

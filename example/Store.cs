@@ -65,7 +65,9 @@ public static class Store
 		Gems(gems, "Gem Pack Small", "gems_small", 1000, false);
 		Gems(gems, "Gem Pack Large", "gems_large", 5000, true);
 		IAPCategory bundle = Category(root, "Bundle", "Packages", 0, 1);
-		IAPBundle candyPackage = Item<IAPBundle>(bundle, "Candy Package", 0);
+		// The package brings 5000 gems: SavePurchase takes its cost, so the cost is -5000 (the early-buyer gift
+		// of InAppPurchaseHandler.Start promises the same).
+		IAPBundle candyPackage = Item<IAPBundle>(bundle, "Candy Package", -5000);
 		candyPackage.idAndroid = "candy_package";
 		candyPackage.contents = candy;
 
@@ -82,8 +84,33 @@ public static class Store
 		Make.Add<UILabel>("Label", divider.transform);
 		Host.MakePrefab(divider);
 
-		Selector<IAPSelector>(Tab(labPanel, "Items"), "ItemSelector", button, divider, items);
-		Selector<IAPPackagesScrollView>(Tab(labPanel, "Packages"), "PackagesScrollView", button, divider, packages);
+		Transform itemsTab = Tab(labPanel, "Items");
+		IAPSelector itemSelector = Selector<IAPSelector>(itemsTab, "ItemSelector", button, divider, items);
+		itemSelector.nameLabel = Make.Add<UILabel>("ItemName", itemsTab);
+		Transform packagesTab = Tab(labPanel, "Packages");
+		IAPSelector packageSelector = Selector<IAPPackagesScrollView>(packagesTab, "PackagesScrollView", button, divider, packages);
+		packageSelector.nameLabel = Make.Add<UILabel>("PackageName", packagesTab);
+		// Items that only come in a package send the player to the packages tab.
+		button.GetComponent<IAPButton>().packagesButton = cartButton.GetComponent<IAPButton>().packagesButton = labPanel.Find("PackagesButton").GetComponent<TabButton>();
+
+		// A shortcut a category, scrolling the list to its first item (past the divider), grown while it is there.
+		int first = 1;
+		foreach (IAPCategory category in items)
+		{
+			TweenScale grow = Make.Add<TweenScale>("ShortcutScale", itemsTab);
+			grow.enabled = false;
+			grow.to = Vector3.one * 1.2f;
+			StoreShortcut shortcut = Button<StoreShortcut>(category.niceName + "Shortcut", grow.transform);
+			shortcut.scroll = itemSelector;
+			shortcut.destinationIndex = first;
+			Make.Add<UILabel>("Label", shortcut.transform).text = category.niceName;
+			first += category.transform.childCount + 1;
+		}
+
+		// Restoring purchases is for other stores; on this one the button takes itself away (its Awake).
+		RestoreIAPsButton restore = Button<RestoreIAPsButton>("RestoreIAPsButton", packagesTab);
+		restore.packageScrollview = packageSelector;
+		restore.wheel = Make.Object("Wheel", restore.transform);
 
 		// CartIAPSelector reads "TrayBack_Holder"/"TrayBack" two levels up and "NamePlate" one level up;
 		// CartTabButton tweens its parent's parent.
@@ -108,13 +135,14 @@ public static class Store
 	}
 
 	// A tab of the lab: a panel beside the LabPanel (GUIManager registers the camera's panels), opened by the
-	// TabButton "<name>Button" inside the LabPanel.
+	// TabButton "<name>Button" inside the LabPanel. It shows its list's centre item (lists space items 1 apart).
 	static Transform Tab(Transform labPanel, string name)
 	{
 		GameObject panel = Make.Object("Store" + name + "Tab", labPanel.parent);
 		panel.SetActive(false);
-		panel.AddComponent<UIPanel>();
+		panel.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 1, 1000);
 		TabButton button = Button<TabButton>(name + "Button", labPanel);
+		Make.Add<UILabel>("Label", button.transform).text = name;
 		button.panel = panel.name;
 		button.inTime = 0.2f;
 		button.outTime = 0.2f;
@@ -141,7 +169,7 @@ public static class Store
 		selector.itemSpacing = 1;
 		selector.speed = 1;
 		selector.minSpeed = 0.5f;
-		selector.maxSpeed = 10;
+		selector.maxSpeed = 50;
 		selector.drag = 0.05f;
 		selector.forceSelectSpeed = 4;
 		selector.stuckSpeed = 1;
@@ -161,11 +189,13 @@ public static class Store
 		button.nameLabel = Make.Add<UILabel>("Name", root.transform);
 		button.descriptionLabel = Make.Add<UILabel>("Description", root.transform);
 		button.amountLabel = Make.Add<UILabel>("Amount", root.transform);
-		button.alreadyGotLabel = Make.Object("AlreadyGot", root.transform);
+		button.alreadyGotLabel = Make.Add<UILabel>("AlreadyGot", root.transform).gameObject;
+		button.alreadyGotLabel.GetComponent<UILabel>().text = "OWNED";
 		button.lockedSprite = Make.Object("Locked", root.transform);
 		button.priceTag = Make.Object("PriceTag", root.transform);
 		button.Set("price", Make.Add<UILabel>("Price", button.priceTag.transform));
-		button.equippedSprite = Make.Object("Equipped", root.transform);
+		button.equippedSprite = Make.Add<UILabel>("Equipped", root.transform).gameObject;
+		button.equippedSprite.GetComponent<UILabel>().text = "EQUIPPED";
 		button.gemIcon = Make.Object("GemIcon", root.transform);
 		button.bestValueIcon = Make.Object("BestValue", root.transform);
 		button.wheel = Make.Object("Wheel", root.transform);

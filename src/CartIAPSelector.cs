@@ -106,6 +106,7 @@ public class CartIAPSelector : IAPSelector{
 
 	public override void Hide(){
 		base.Hide();
+		scrollParent.gameObject.SetActive(false);
 		if(dwarfButtonScaler){
 			dwarfButtonScaler.Play(false);
 		}

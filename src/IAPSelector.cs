@@ -90,6 +90,18 @@ public class IAPSelector : ScrollView
 	}
 
 	/// <summary>
+	/// The list's name label shows the name of the item in the centre (none while a divider is there).
+	/// </summary>
+	protected override void SetLabelTexts()
+	{
+		IAPButton selected = GetSelectedItem().GetComponentInChildren<IAPButton>();
+		if (selected != null)
+		{
+			nameLabel.text = selected.Iap.NiceName;
+		}
+	}
+
+	/// <summary>
 	/// Showing the list brings its buttons up to date, also for a subclass whose Setup builds them
 	/// without setting them up.
 	/// </summary>
