@@ -73,13 +73,21 @@ public class StoreTests
 		Host.Step(10);
 	}
 
-	static void Run(int frames)
+	static void Run()
 	{
 		Program.Command("press StartGameButton");
 		Assert.True(Play.Until(() => GameObject.Find("MissionPanel") != null && !GUIManager.instance.isFrozen, 300));
 		Program.Command("press MissionsDoneButton");
 		Assert.True(Play.Until(() => GameManager.instance.Playing, 600));
-		Host.Step(frames);
+	}
+
+	// A run, tapped past the jump tutorial, to its end and back in the menu.
+	static void RunToTheEnd()
+	{
+		Run();
+		Assert.True(Play.Until(() => GameObject.Find("TutorialPanel") != null, 1200));
+		Program.Command("tap right");
+		Assert.True(Play.Until(() => GameManager.instance.CurrentState == GameManager.GameState.Menu && !GUIManager.instance.isFrozen, 3000));
 	}
 
 	// J21: a cart look bought with gems: its cost is taken with the spend sound, it is owned and worn in
@@ -102,7 +110,7 @@ public class StoreTests
 		Assert.Null(GameObject.Find("Bashful Cart 2 button"));
 		Assert.NotNull(GameObject.Find("Doc Cart 2 button"));
 		Press("BackButton");
-		Run(0);
+		Run();
 		// The run's cart found its look: it counts for "Ride every cart look" as Bashful's second (15 + 1).
 		Assert.True(MissionHandler.Instance.achievements[13].OrthogonalProgress[16]);
 		Assert.False(MissionHandler.Instance.achievements[13].OrthogonalProgress[15]);
@@ -234,8 +242,8 @@ public class StoreTests
 		Press("CompanionsShortcut");
 		Assert.True(Play.Until(() => Play.Text("ItemName") == "Friend Box", 60));
 		Press("BackButton");
-		Run(0);
-		Assert.True(Play.Until(() => GameObject.Find("GoToIAPButton") != null, 3000));
+		RunToTheEnd();
+		Assert.True(Play.Until(() => GameObject.Find("GoToIAPButton") != null, 600));
 		Program.Command("press GoToIAPButton");
 		Host.Step(120);
 		Assert.Equal("LabPanel", GUIManager.instance.CurrentPanel);
@@ -263,8 +271,7 @@ public class StoreTests
 		Menu(0);
 		string fresh = State();
 		Menu(1000);
-		Run(0);
-		Assert.True(Play.Until(() => GameManager.instance.CurrentState == GameManager.GameState.Menu && !GUIManager.instance.isFrozen, 3000));
+		RunToTheEnd();
 		Store("ItemsButton");
 		Press("Brakes button");
 		Press("DialogYes");
@@ -276,6 +283,7 @@ public class StoreTests
 		Assert.Contains("Brakes True True", played);
 		Assert.Contains("Double Gems 1", played);
 		Assert.Contains("music muted True", played);
+		Assert.Contains("tutorials True", played);
 		Restart();
 		Assert.Equal(played, State());
 		Press("SettingsButton");
