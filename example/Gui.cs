@@ -204,13 +204,13 @@ public static class Gui
 
 		GameObject debugPanel = Make.Object("DebugPanel", panel);
 		DebugOutput output = debugPanel.AddComponent<DebugOutput>();
+		Button<PurchaseGemsButton>("PurchaseGemsButton", debugPanel.transform, "+1000 gems").gemAmount = 1000;
 		output.previousModLabel = Label("PreviousModule", debugPanel.transform, "");
 		output.currentModLabel = Label("CurrentModule", debugPanel.transform, "");
 		output.nextModLabel = Label("NextModule", debugPanel.transform, "");
 		output.currentEnvLabel = Label("CurrentEnvironment", debugPanel.transform, "");
 		output.nextEnvLabel = Label("NextEnvironment", debugPanel.transform, "");
 		output.debugPanel = debugPanel;
-		Button<PurchaseGemsButton>("PurchaseGemsButton", debugPanel.transform, "+1000 gems").gemAmount = 1000;
 		debugPanel.SetActive(false);
 		Button<DebugButton>("DebugButton", panel, "").debugPanel = debugPanel;
 
