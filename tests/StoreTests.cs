@@ -233,7 +233,8 @@ public class StoreTests
 		Assert.False(GUIManager.instance.showingDialog);
 	}
 
-	// A shortcut scrolls the item list to its category; the shop banner after a run opens the packages.
+	// A shortcut scrolls the item list to its category (and leaves it to drag); the shop banner after a
+	// run opens the packages.
 	[Fact]
 	public void ShortcutAndShopBannerReachTheirItemAndTab()
 	{
@@ -241,6 +242,7 @@ public class StoreTests
 		Store("ItemsButton");
 		Press("CompanionsShortcut");
 		Assert.True(Play.Until(() => Play.Text("ItemName") == "Friend Box", 60));
+		Assert.True(Play.Until(() => GameObject.Find("ItemSelector").GetComponent<Collider>().enabled, 30));
 		Press("BackButton");
 		RunToTheEnd();
 		Assert.True(Play.Until(() => GameObject.Find("GoToIAPButton") != null, 600));
