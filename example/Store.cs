@@ -107,6 +107,9 @@ public static class Store
 			first += category.transform.childCount + 1;
 		}
 
+		// Leaving the lab closes its open tab too.
+		labPanel.Find("BackButton").gameObject.AddComponent<TabButton>().outTime = 0.2f;
+
 		// Restoring purchases is for other stores; on this one the button takes itself away (its Awake).
 		RestoreIAPsButton restore = Button<RestoreIAPsButton>("RestoreIAPsButton", packagesTab);
 		restore.packageScrollview = packageSelector;

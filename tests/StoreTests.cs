@@ -244,6 +244,7 @@ public class StoreTests
 		Assert.True(Play.Until(() => Play.Text("ItemName") == "Friend Box", 60));
 		Assert.True(Play.Until(() => GameObject.Find("ItemSelector").GetComponent<Collider>().enabled, 30));
 		Press("BackButton");
+		Assert.Null(GameObject.Find("StoreItemsTab"));
 		RunToTheEnd();
 		Assert.True(Play.Until(() => GameObject.Find("GoToIAPButton") != null, 600));
 		Program.Command("press GoToIAPButton");
