@@ -4,25 +4,6 @@ using Xunit;
 // Missions, achievements and tutorials, as the player meets them from the menu.
 public class MissionsTests
 {
-	// A run from the menu: Play, the missions screen's Next, until the cart rides.
-	static void StartRun()
-	{
-		Program.Command("press StartGameButton");
-		Assert.True(Play.Until(() => GameObject.Find("MissionPanel") != null && !GUIManager.instance.isFrozen, 600));
-		Program.Command("press MissionsDoneButton");
-		Assert.True(Play.Until(() => GameManager.instance.Playing, 600));
-	}
-
-	// The program started again on the same save.
-	static void Restart()
-	{
-		string save = Host.PersistentDataPath;
-		Play.Reset();
-		Host.PersistentDataPath = save;
-		Play.Load(1);
-		Host.Step(30);
-	}
-
 	// The scene on a save whose slots hold "Ride 5000 m in all" (4950 m done), "Collect 30 gems in one
 	// run" and "Buy something in the store", the tutorial done.
 	static void LoadWithMissions()
@@ -51,7 +32,7 @@ public class MissionsTests
 		LoadWithMissions();
 		Assert.Equal("Ride 5000 m in all", Play.Text("MissionMenu/Mission0"));
 		Assert.Equal("200", Play.Text("MissionMenu/Reward0"));
-		StartRun();
+		Play.Run();
 		Assert.True(Play.Until(() => Toast.alpha > 0, 600));
 		Assert.Equal("Traveller", Toast.spriteName);
 		Program.Command("press PauseButton");
@@ -73,7 +54,7 @@ public class MissionsTests
 		Assert.True(Play.Until(() => GameObject.Find("MissionPanel") == null, 600));
 
 		int gems = SaveManager.instance.Gems;
-		Restart();
+		Play.Restart();
 		Assert.Equal(next, Play.Text("MissionMenu/Mission0"));
 		Assert.Equal(gems.ToString(), Play.Text("TotalGems"));
 	}
@@ -110,14 +91,14 @@ public class MissionsTests
 		Play.Load(1);
 		Host.Step(30);
 		Assert.False(MissionHandler.Instance.achievements[13].isCompleted);
-		StartRun();
+		Play.Run();
 		Assert.True(Play.Until(() => Toast.alpha > 0, 60));
 		Assert.Equal("AllLooks", Toast.spriteName);
 		Assert.Equal("Achievement Unlocked!", Play.Text("CompletedText"));
 		Assert.True(Play.Until(() => GameManager.instance.CurrentState == GameManager.GameState.Menu && !GUIManager.instance.isFrozen, 3000));
 		Assert.True(MissionHandler.Instance.achievements[13].isCompleted);
 
-		Restart();
+		Play.Restart();
 		Assert.True(MissionHandler.Instance.achievements[13].isCompleted);
 		Program.Command("press SettingsButton");
 		Transform list = GameObject.Find("Achievements").transform;
@@ -127,7 +108,7 @@ public class MissionsTests
 		Assert.Equal(0f, Toast.alpha);
 		Assert.Equal("", Play.Text("CompletedText"));
 		Program.Command("press CloseButton");
-		StartRun();
+		Play.Run();
 		Host.Step(60);
 		Assert.Equal(0f, Toast.alpha);
 	}
@@ -140,7 +121,7 @@ public class MissionsTests
 		Play.Reset();
 		Play.Load(1);
 		Host.Step(30);
-		StartRun();
+		Play.Run();
 		Assert.True(Play.Until(() => GameObject.Find("TutorialPanel") != null, 1200));
 		Host.Step(30);
 		Assert.Equal(0f, Time.timeScale);
@@ -152,7 +133,7 @@ public class MissionsTests
 		Assert.True(Play.Until(() => GameManager.instance.CurrentState == GameManager.GameState.Menu && !GUIManager.instance.isFrozen, 3000));
 
 		// Without the tutorial's stop the run goes on to its end.
-		StartRun();
+		Play.Run();
 		Assert.True(Play.Until(() => GameManager.instance.CurrentState == GameManager.GameState.Menu && !GUIManager.instance.isFrozen, 3000));
 
 		Program.Command("press SettingsButton");
@@ -160,7 +141,7 @@ public class MissionsTests
 		Program.Command("press RestoreTutorialsButton");
 		Assert.Equal("Hide Tutorials", Play.Text("RestoreTutorialsButton/Label"));
 		Program.Command("press CloseButton");
-		StartRun();
+		Play.Run();
 		Assert.True(Play.Until(() => GameObject.Find("TutorialPanel") != null, 1200));
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Xunit;
 
 // The game started as the program starts it, for tests: a fresh host and save folder with both
 // scenes registered; then a scene loaded, typed commands, and frames stepped until something shows.
@@ -15,6 +16,25 @@ static class Play
 	{
 		Host.LoadScene(scene);
 		Host.Step();
+	}
+
+	// The program started again on the same save, its game scene loaded.
+	public static void Restart()
+	{
+		string save = Host.PersistentDataPath;
+		Reset();
+		Host.PersistentDataPath = save;
+		Load(1);
+		Host.Step(30);
+	}
+
+	// A run from the menu: Play, the missions screen's Next, until the cart rides.
+	public static void Run()
+	{
+		Program.Command("press StartGameButton");
+		Assert.True(Until(() => GameObject.Find("MissionPanel") != null && !GUIManager.instance.isFrozen, 600));
+		Program.Command("press MissionsDoneButton");
+		Assert.True(Until(() => GameManager.instance.Playing, 600));
 	}
 
 	// Steps at most the given number of frames until the condition holds; whether it holds.

@@ -16,13 +16,13 @@ public class StoreTests
 		{
 			PlayerPrefs.SetString("PurchasedIAP_" + i, purchased[i]);
 		}
-		Load();
-	}
-
-	static void Load()
-	{
 		Play.Load(1);
 		Host.Step(30);
+		InMenu();
+	}
+
+	static void InMenu()
+	{
 		Assert.True(Play.Until(() => GameObject.Find("LabButton") != null && Ready(), 300));
 	}
 
@@ -73,18 +73,10 @@ public class StoreTests
 		Host.Step(10);
 	}
 
-	static void Run()
-	{
-		Program.Command("press StartGameButton");
-		Assert.True(Play.Until(() => GameObject.Find("MissionPanel") != null && !GUIManager.instance.isFrozen, 300));
-		Program.Command("press MissionsDoneButton");
-		Assert.True(Play.Until(() => GameManager.instance.Playing, 600));
-	}
-
 	// A run, tapped past the jump tutorial, to its end and back in the menu.
 	static void RunToTheEnd()
 	{
-		Run();
+		Play.Run();
 		Assert.True(Play.Until(() => GameObject.Find("TutorialPanel") != null, 1200));
 		Program.Command("tap right");
 		Assert.True(Play.Until(() => GameManager.instance.CurrentState == GameManager.GameState.Menu && !GUIManager.instance.isFrozen, 3000));
@@ -110,7 +102,7 @@ public class StoreTests
 		Assert.Null(GameObject.Find("Bashful Cart 2 button"));
 		Assert.NotNull(GameObject.Find("Doc Cart 2 button"));
 		Press("BackButton");
-		Run();
+		Play.Run();
 		// The run's cart found its look: it counts for "Ride every cart look" as Bashful's second (15 + 1).
 		Assert.True(MissionHandler.Instance.achievements[13].OrthogonalProgress[16]);
 		Assert.False(MissionHandler.Instance.achievements[13].OrthogonalProgress[15]);
@@ -226,9 +218,8 @@ public class StoreTests
 		Assert.Equal("For getting the Ultimate 7D Pack so early, here are 5000 gems for you. Enjoy!", Play.Text("DialogText"));
 		Assert.Equal(5000, SaveManager.instance.Gems);
 		Assert.True(InAppPurchaseHandler.Instance.IsIAPActive("7D Cart"));
-		Host.Reset();
-		Program.Register();
-		Load();
+		Play.Restart();
+		InMenu();
 		Assert.Equal(5000, SaveManager.instance.Gems);
 		Assert.False(GUIManager.instance.showingDialog);
 	}
@@ -287,22 +278,18 @@ public class StoreTests
 		Assert.Contains("Double Gems 1", played);
 		Assert.Contains("music muted True", played);
 		Assert.Contains("tutorials True", played);
-		Restart();
+		Play.Restart();
+		InMenu();
 		Assert.Equal(played, State());
 		Press("SettingsButton");
 		Program.Command("press EraseDataButton");
 		PassAgeGate();
 		Press("DialogYes");
-		Restart();
+		Play.Restart();
+		InMenu();
 		Assert.Equal(fresh, State());
 	}
 
-	static void Restart()
-	{
-		Host.Reset();
-		Program.Register();
-		Load();
-	}
 
 	// What the player has: gems, record, each item (owned, equipped, count), missions and their
 	// progress, achievements, the music setting and whether a tutorial was done.
