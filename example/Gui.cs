@@ -172,6 +172,17 @@ public static class Gui
 		back.time = 0.3f;
 		Button<RestartGameButton>("RestartGameButton", panel, "Restart");
 		Button<QuitToMenuButton>("QuitToMenuButton", panel, "Menu");
+		// The current missions, shown only during a run, when every slot holds one.
+		for (int i = 0; i < 3; i++)
+		{
+			MissionVisual visual = Make.Add<MissionVisual>("MissionVisual" + i, panel);
+			visual.missionIndex = i;
+			visual.missionDescription = Label("PauseMission" + i, visual.transform, "");
+			visual.rewardLabel = Label("PauseReward" + i, visual.transform, "");
+			visual.missionIcon = Make.Add<UISprite>("PauseIcon" + i, visual.transform);
+			visual.completedIcon = Make.Add<UISprite>("PauseDone" + i, visual.transform);
+			visual.completedIcon.spriteName = "Done";
+		}
 	}
 
 	static void Settings()
@@ -194,19 +205,19 @@ public static class Gui
 
 		GameObject debugPanel = Make.Object("DebugPanel", panel);
 		DebugOutput output = debugPanel.AddComponent<DebugOutput>();
+		Button<PurchaseGemsButton>("PurchaseGemsButton", debugPanel.transform, "+1000 gems").gemAmount = 1000;
 		output.previousModLabel = Label("PreviousModule", debugPanel.transform, "");
 		output.currentModLabel = Label("CurrentModule", debugPanel.transform, "");
 		output.nextModLabel = Label("NextModule", debugPanel.transform, "");
 		output.currentEnvLabel = Label("CurrentEnvironment", debugPanel.transform, "");
 		output.nextEnvLabel = Label("NextEnvironment", debugPanel.transform, "");
 		output.debugPanel = debugPanel;
-		debugPanel.SetActive(false);
 		Button<DebugButton>("DebugButton", panel, "").debugPanel = debugPanel;
 
 		GameObject achievement = Make.Object("Achievement", null);
 		achievement.SetActive(false);
 		Label("Description", achievement.transform, "");
-		Make.Add<UISprite>("Checked", achievement.transform);
+		Make.Add<UISprite>("Checked", achievement.transform).spriteName = "Checked";
 		Make.Add<UISprite>("TrophyIcon", achievement.transform);
 		Host.MakePrefab(achievement);
 		AchievementList list = Make.Add<AchievementList>("Achievements", panel);

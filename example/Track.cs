@@ -58,9 +58,10 @@ public static class Track
 		return Module("Module_GameStart", "nnnnnnnnnng=g=g=g=====l=====o\\\\\\\\=====O==g=g=g=g=l=x===");
 	}
 
+	// 't': a tutorial trigger, stopping the ride before a gap until the player taps (or presses Space).
 	public static Module Tutorial()
 	{
-		return Module("Module_Tutorial", "======g=g=g=g======g=g=g=g=====");
+		return Module("Module_Tutorial", "======g=g=g=g==t  ==g=g=g=g=====");
 	}
 
 	public static Module Transition()
@@ -158,6 +159,9 @@ public static class Track
 					break;
 				case 'l':
 					Marker<PooledArtObject>("Lamp", root.transform, at + 2 * Vector3.up);
+					break;
+				case 't':
+					Marker<TutorialTrigger>("TutorialTrigger", root.transform, at).gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
 					break;
 				case 's':
 					EnvironmentSwitchTrigger trigger = Marker<EnvironmentSwitchTrigger>("EnvironmentSwitch", root.transform, at);

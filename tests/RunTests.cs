@@ -273,10 +273,7 @@ static class Ride
 		}
 		Play.Load(1);
 		Host.Step(30);
-		Program.Command("press StartGameButton");
-		Play.Until(() => GameObject.Find("MissionPanel") != null && !GUIManager.instance.isFrozen, 300);
-		Program.Command("press MissionsDoneButton");
-		Play.Until(() => GameManager.instance.Playing, 600);
+		Play.Run();
 		return PlayerController.Instance;
 	}
 
