@@ -21,7 +21,7 @@ public class EnvironmentTests
 			used = Mathf.Max(used, Object.FindObjectsOfType<PooledArtObject>().Count(art => art.Art != null));
 			return player.GetCurrentModule() == modules.transitionModule;
 		}, 4200, Ride.Gaps | Ride.Rocks));
-		Assert.Equal(used, Lamps().Length);
+		Assert.Equal(used, Object.FindObjectsOfType<SpriteRenderer>().Count(lamp => lamp.name.StartsWith("Lamp")));
 		Assert.True(Ride.Until(() => player.GetPreviousModule().name == "Module_Start_Forest", 900, Ride.Gaps | Ride.Rocks));
 		EnvironmentScene forest = AssetManager.instance.CurrentEnvironment;
 		Assert.Equal("Forest", forest.name);
@@ -63,10 +63,5 @@ public class EnvironmentTests
 		Assert.True(Play.Until(() => camera.position.x - player.transform.position.x < 7.9f, 300));
 		Host.Step(90);
 		Assert.Equal(4, camera.position.x - player.transform.position.x, 1);
-	}
-
-	static Transform[] Lamps()
-	{
-		return Object.FindObjectsOfType<SpriteRenderer>().Select(r => r.transform).Where(t => t.name.StartsWith("Lamp")).ToArray();
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Fabric;
 using UnityEngine;
@@ -20,7 +21,7 @@ public class RunTests
 		float hillsFromCamera = hills.position.x - camera.position.x;
 		int shown = 0;
 		float fastest = 0, widest = 0;
-		System.Collections.Generic.HashSet<string> modules = new System.Collections.Generic.HashSet<string>();
+		HashSet<string> modules = new HashSet<string>();
 		Ride.Until(() =>
 		{
 			int distance = int.Parse(Play.Text("IngamePanel/Distance"));
@@ -277,6 +278,7 @@ static class Ride
 		return PlayerController.Instance;
 	}
 
+	// Whether an obstacle of that kind stands between from and to units ahead of p.
 	static bool Ahead<T>(Vector2 p, float from, float to) where T : Component
 	{
 		Collider2D found = Physics2D.OverlapArea(p + new Vector2(from - 1, -1), p + new Vector2(to + 1, 2), 512);
@@ -288,6 +290,8 @@ static class Ride
 		return EventManager.Instance.Posted.Count(e => e == soundEvent);
 	}
 
+	// Rides at most the given number of frames until the condition holds, jumping as jumps says; whether
+	// it holds.
 	public static bool Until(Func<bool> condition, int frames, int jumps)
 	{
 		PlayerController player = PlayerController.Instance;
