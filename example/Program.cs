@@ -125,7 +125,7 @@ public static class Program
 	}
 
 	// What the screen shows: the open panels, every visible label and bar, the game's state and the dwarf
-	// riding; then what is heard.
+	// riding (in which environment, on which module, how fast, how high); then what is heard.
 	static void Show()
 	{
 		Console.WriteLine("-- " + Time.time.ToString("0.00") + " s");
@@ -169,7 +169,7 @@ public static class Program
 			if (PlayerController.Instance.IsPlaying())
 			{
 				PlayerController player = PlayerController.Instance;
-				Console.WriteLine("riding " + player.ActiveCart.niceName + ", speed " + player.GetVelocity().x.ToString("0.0") + ", height " + player.transform.position.y.ToString("0.0"));
+				Console.WriteLine("riding " + player.ActiveCart.niceName + " in " + AssetManager.instance.CurrentEnvironment.name + ", module " + player.GetCurrentModule().name + ", speed " + player.GetVelocity().x.ToString("0.0") + ", height " + player.transform.position.y.ToString("0.0"));
 			}
 		}
 		Sound();

@@ -333,17 +333,13 @@ public class SpecialsTests
 		}
 	}
 
-	// The dwarf at that carousel index chosen as the menu chooses it, and a run started (Space, then the
-	// missions screen's Return); a second of riding.
+	// The dwarf at that carousel index chosen as the menu chooses it, a run started, a second of riding.
 	static PlayerController Ride(int dwarf)
 	{
 		Play.Load(1);
 		Host.Step(30);
 		CartManager.instance.dwarfSelector.SelectItem(dwarf);
-		Program.Command("key Space");
-		Assert.True(Play.Until(() => GameObject.Find("MissionPanel") != null && !GUIManager.instance.isFrozen, 300));
-		Program.Command("key Return");
-		Assert.True(Play.Until(() => GameManager.instance.Playing, 600));
+		Play.Run();
 		Host.Step(60);
 		return PlayerController.Instance;
 	}
