@@ -225,22 +225,20 @@ public class SpecialsTests
 		Assert.Equal(1, PlayerPrefs.GetInt("Consumable_Head Start"));
 	}
 
-	// J20: with an Extra Life owned, death offers it; taking it spends it (saved) and the run goes on.
+	// J20: the Extra Life offered at death and declined is kept, and the run ends (taken, it is spent
+	// and the run goes on: RunTests.CrashOffersAnOwnedExtraLife).
 	[Fact]
-	public void ExtraLifeOfferedAtDeathKeepsTheRunGoing()
+	public void ExtraLifeDeclinedIsKeptAndTheRunEnds()
 	{
 		Save();
 		PlayerPrefs.SetInt("Consumable_Extra Life", 1);
 		PlayerController player = Ride(0);
 		Assert.True(Play.Until(() => GUIManager.instance.showingDialog, 3000));
 		Assert.Equal("Use one extra cart?", Play.Text("DialogText"));
-		Program.Command("press DialogYes");
-		Assert.True(Play.Until(() => player.IsPlaying() && !GUIManager.instance.showingDialog, 120));
-		Assert.Equal(0, PlayerPrefs.GetInt("Consumable_Extra Life"));
-		float x = player.transform.position.x;
-		Host.Step(120);
-		Assert.True(player.transform.position.x > x + 10 && !player.IsDead());
-		Assert.Equal(GameManager.GameState.Ingame, GameManager.instance.CurrentState);
+		Program.Command("press DialogCancel");
+		Assert.True(Play.Until(() => GameManager.instance.CurrentState != GameManager.GameState.Ingame, 300));
+		Assert.True(player.IsDead());
+		Assert.Equal(1, PlayerPrefs.GetInt("Consumable_Extra Life"));
 	}
 
 	// J19: each gadget, bought and equipped in the store, changes the run as its code says.
@@ -285,10 +283,14 @@ public class SpecialsTests
 		player = Ride(0);
 		Assert.True(Play.Until(() => System.Array.Exists(Object.FindObjectsOfType<TriggerPickupScore>(), g => g.transform.localScale.x > 1.5f), 600));
 
-		// Friend Box: a follow cart from the start; 7D Cart: a follow cart and five more behind it.
-		Save("Friend Box");
+		// Friend Box: a follow cart from the start; Brakes: no speed gained down a slope; 7D Cart: a
+		// follow cart and five more behind it.
+		Save("Brakes", "Friend Box");
 		player = Ride(0);
 		Assert.Equal(1, player.transform.Find("FollowCartParent").childCount);
+		rail = Ready(player);
+		Assert.True(Play.Until(() => player.transform.position.y < rail - 2, 900));
+		Assert.Equal(player.MinimumSpeed, player.TravelSpeed);
 		Save("7D Cart");
 		player = Ride(0);
 		Assert.Equal(1, player.transform.Find("FollowCartParent").childCount);
