@@ -147,7 +147,10 @@ public static class World
 		companion.gameObject.AddComponent<BoxCollider2D>().center = new Vector2(0, 0.5f);
 		companion.gameObject.AddComponent<Rigidbody2D>();
 		companion.Set("landCameraShake", Shake(0.1f)).Set("deathCameraShake", Shake(0.3f)).Set("maximumSpeed", 30f).Set("jumpStrength", 12f).Set("gravity", 30f);
-		companion.sounds = new DopeySpecialCharacter.Sounds { jump = "SFX/Dopey/CompanionJump", land = "SFX/Dopey/CompanionLand", death = "SFX/Dopey/CompanionDeath", skate = "SFX/Dopey/CompanionSkate" };
+		companion.sounds = new DopeySpecialCharacter.Sounds
+		{
+			jump = "SFX/Dopey/CompanionJump", land = "SFX/Dopey/CompanionLand", death = "SFX/Dopey/CompanionDeath", skate = "SFX/Dopey/CompanionSkate"
+		};
 		// Out of play until the special sends it out (copies without the cart would ride on their own).
 		companion.gameObject.SetActive(false);
 		dopey.Set("dopeySpecialCharacter", companion);
@@ -181,7 +184,7 @@ public static class World
 		sleepy.sounds = new CartSleepy.Sounds
 		{
 			dreamStarts = "SFX/Sleepy/DreamStarts", dreamSong = "SFX/Sleepy/DreamSong", stopDreamSong = "SFX/Sleepy/StopDreamSong", jump = "SFX/Sleepy/Jump",
-			alarmTick = "SFX/Sleepy/AlarmTick", stopAlarmTick = "SFX/Sleepy/StopAlarmTick", alarmRing = "SFX/Sleepy/AlarmRing"
+			alarmTick = "SFX/Sleepy/AlarmTick", alarmRing = "SFX/Sleepy/AlarmRing"
 		};
 
 		// Sneezy's sneeze: a second in which the cart stands still a moment, then shoots off at 26 units a
@@ -296,8 +299,8 @@ public static class World
 		// The Magic Lens grows about half the gems it sees 8 units ahead to twice their size and five
 		// times their value; the Steam Engine pushes uphill; a landing after half a second in the air
 		// gets the Landing Boost, the full boost after a second; the Head Start flies at 30 units a
-		// second for the first 300 units, about 3 units above the track (the height eases toward the
-		// offset over the ease rate, 0.3 / (5 * 0.02)).
+		// second for the first 300 units, about 3 units above the track (each step adds the offset and
+		// eases back by five times the step: 0.3 / (5 * 0.02) = 3).
 		d.jewelGrowDistance = 8;
 		d.jewelGrowChancePerSecond = 5;
 		d.jewelSize = 2;
