@@ -105,7 +105,7 @@ public class SpecialsTests
 	}
 
 	// J13 Grumpy: the world stops, the cart stands, and the goat eats every gem on screen (each scored);
-	// it burps by what it ate and goes back in, and the cart rides on.
+	// it burps by what it ate (a few gems: the small burp) and goes back in, and the cart rides on.
 	[Fact]
 	public void GrumpysGoatEatsTheGemsOnScreen()
 	{
@@ -128,7 +128,7 @@ public class SpecialsTests
 		Assert.True(Play.Until(() => !Shown(cart, "Goat"), 600));
 		Assert.Equal(x, player.transform.position.x);
 		Assert.Equal(score + onScreen, GameManager.instance.GetScore());
-		Assert.True(Posted(onScreen > 20 ? "SFX/Grumpy/BurpMedium" : "SFX/Grumpy/BurpSmall") && Marked(3));
+		Assert.True(Posted("SFX/Grumpy/BurpSmall") && Marked(3));
 		Host.Step(60);
 		Assert.True(player.transform.position.x > x + 5);
 	}
