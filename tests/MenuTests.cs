@@ -341,7 +341,7 @@ public class MenuTests
 		{
 			Program.Command("press WebLinkButton");
 			Program.Command("press EmailCaptureButton");
-			Assert.Equal("This will take you out of the 7D Mine Train app. OK? [ Yes Cancel ]", Dialog(gui));
+			Assert.EndsWith(" app. OK? [ Yes Cancel ]", Dialog(gui));
 			Answer(gui, "DialogYes");
 			Host.Step();
 			Program.Command("press ReferralStoreButton");

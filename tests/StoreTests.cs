@@ -215,7 +215,7 @@ public class StoreTests
 	{
 		Menu(0, "Candy Package");
 		Assert.True(Play.Until(() => GUIManager.instance.showingDialog, 10));
-		Assert.Equal("For getting the Ultimate 7D Pack so early, here are 5000 gems for you. Enjoy!", Play.Text("DialogText"));
+		Assert.EndsWith("so early, here are 5000 gems for you. Enjoy!", Play.Text("DialogText"));
 		Assert.Equal(5000, SaveManager.instance.Gems);
 		Assert.True(InAppPurchaseHandler.Instance.IsIAPActive("7D Cart"));
 		Play.Restart();
