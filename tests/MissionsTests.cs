@@ -114,11 +114,13 @@ public class MissionsTests
 	}
 
 	// J18: the first run stops at the tutorial trigger with its hint until a tap, which jumps the gap;
-	// the flag is saved and the next run goes without it, until the settings restore the tutorials.
+	// the flag is saved and the next run goes without it, until the settings restore the tutorials (the
+	// special's tutorial, which would stop a run that lasts until the meter is full, is done).
 	[Fact]
 	public void TutorialStopsTheFirstRunOnlyUntilRestored()
 	{
 		Play.Reset();
+		PlayerPrefs.SetInt("SpecialTutorialCompleted", 1);
 		Play.Load(1);
 		Host.Step(30);
 		Play.Run();

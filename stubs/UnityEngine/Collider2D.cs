@@ -37,11 +37,13 @@ namespace UnityEngine
 			}
 		}
 
-		// The world shape, rebuilt only when the transform or the collider's data changed.
+		// The world shape, rebuilt only when the transform or the collider's data changed. Only the turn in
+		// the plane (about Z) counts: the scripts turn their objects to look along the rails (about Y), which
+		// leaves a 2D shape as it is.
 		internal Shape2D WorldShape()
 		{
 			Vector3 p = transform.position;
-			Quaternion r = transform.rotation;
+			Quaternion r = Quaternion.Euler(0, 0, transform.rotation.eulerAngles.z);
 			Vector3 s = transform.lossyScale;
 			if (shape == null || builtVersion != shapeVersion || p != shapePosition || r != shapeRotation || s != shapeScale)
 			{
