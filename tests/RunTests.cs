@@ -257,10 +257,11 @@ public class RunTests
 }
 
 // Starting a run as a returning player, and riding it: each frame on a rail the cart jumps where the
-// rail ends (Gaps), before a rock (Rocks, any obstacle), and to land on an enemy or a chest (Stomps).
+// rail ends (Gaps), before a rock (Rocks, any obstacle; with Meets, not an enemy), and to land on an
+// enemy or a chest (Stomps).
 static class Ride
 {
-	public const int Gaps = 1, Rocks = 2, Stomps = 4;
+	public const int Gaps = 1, Rocks = 2, Stomps = 4, Meets = 8;
 
 	// With the tutorials done, and what save puts in the saved state.
 	public static PlayerController Start(Action save = null)
@@ -299,8 +300,9 @@ static class Ride
 		{
 			Vector2 p = player.transform.position;
 			float v = player.TravelSpeed;
+			Collider2D ahead = Physics2D.OverlapArea(p + new Vector2(1, -1), p + new Vector2(3, 2), 512);
 			if (player.GetCurrentSpline() != null && ((jumps & Gaps) != 0 && !Physics2D.Raycast(p + new Vector2(2.5f, 3), Vector2.down, 6, 2048)
-				|| (jumps & Rocks) != 0 && Physics2D.OverlapArea(p + new Vector2(1, -1), p + new Vector2(3, 2), 512)
+				|| (jumps & Rocks) != 0 && ahead && ((jumps & Meets) == 0 || !ahead.GetComponent<ObstacleSplineMovement>())
 				|| (jumps & Stomps) != 0 && (Ahead<ObstacleSplineMovement>(p, 1.05f * v, 1.15f * v) || Ahead<ObstacleTreasureChest>(p, 0.7f * v, 0.78f * v))))
 			{
 				Program.Command("tap right");

@@ -225,6 +225,34 @@ public class SpecialsTests
 		Assert.Equal(1, PlayerPrefs.GetInt("Consumable_Head Start"));
 	}
 
+	// J20: the Chest Opener and the Gloom Repellant, chosen, are spent once the first module is passed
+	// and work: an enemy met from the side costs no cart, and a chest opens by itself as the cart comes
+	// within its reach, before touching it.
+	[Fact]
+	public void ChosenChestOpenerAndGloomRepellantWork()
+	{
+		Save();
+		PlayerPrefs.SetInt("Consumable_Chest Opener", 1);
+		PlayerPrefs.SetInt("Consumable_Gloom Repellant", 1);
+		PlayerController player = Ride(0);
+		Program.Command("press ConsumableTray/Chest Opener");
+		Program.Command("press ConsumableTray/Gloom Repellant");
+		CartBase cart = null;
+		Assert.True(global::Ride.Until(() =>
+		{
+			bool met = Posted("SFX/General/EnemyDeath");
+			cart = met ? cart : player.ActiveCart;
+			return met;
+		}, 3000, global::Ride.Gaps | global::Ride.Rocks | global::Ride.Meets));
+		Assert.False(Posted("SFX/General/EnemyBounce"));
+		Assert.Equal(0, PlayerPrefs.GetInt("Consumable_Chest Opener") + PlayerPrefs.GetInt("Consumable_Gloom Repellant"));
+		Host.Step(30);
+		Assert.True(player.IsPlaying() && player.ActiveCart == cart);
+		ObstacleTreasureChest chest = null;
+		Assert.True(global::Ride.Until(() => (chest = System.Array.Find(Object.FindObjectsOfType<ObstacleTreasureChest>(), c => c.HasBeenOpened)) != null, 6000, global::Ride.Gaps | global::Ride.Rocks | global::Ride.Meets));
+		Assert.True(chest.transform.position.x > player.transform.position.x + 3);
+	}
+
 	// J20: the Extra Life offered at death and declined is kept, and the run ends (taken, it is spent
 	// and the run goes on: RunTests.CrashOffersAnOwnedExtraLife).
 	[Fact]
@@ -274,6 +302,12 @@ public class SpecialsTests
 		Ready(player);
 		Jump(player, "hold Space");
 		Assert.InRange(player.TravelSpeed, speed + player.iapData.landBoostMaxBoost - 0.2f, speed + player.iapData.landBoostMaxBoost);
+
+		// Plow: a chest met from the side opens, not only knocked away.
+		Save("Plow");
+		Ride(0);
+		Assert.True(Play.Until(() => Posted("SFX/General/HitObstacle"), 900));
+		Assert.True(Posted("SFX/General/ChestOpen") && !Posted("SFX/General/ChestBounce"));
 
 		// Speed Demon: its own speed, above the cart's top speed; Magic Lens: gems ahead grow.
 		Save("Speed Demon");
