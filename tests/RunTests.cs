@@ -118,6 +118,23 @@ public class RunTests
 		Assert.Equal(0, Ride.Count("SFX/General/Character/Fall"));
 	}
 
+	// J15: an enemy met on the rail, not stomped, hits as a rock does: the front cart is lost, or the run.
+	[Fact]
+	public void EnemyMetFromTheSideHits()
+	{
+		PlayerController player = Ride.Start();
+		CartBase cart = null;
+		Assert.True(Ride.Until(() =>
+		{
+			bool met = Ride.Count("SFX/General/EnemyDeath") > 0;
+			cart = met ? cart : player.ActiveCart;
+			return met;
+		}, 3000, Ride.Gaps | Ride.Rocks | Ride.Meets));
+		Host.Step(30);
+		Assert.Equal(0, Ride.Count("SFX/General/EnemyBounce"));
+		Assert.True(player.ActiveCart != cart || !GameManager.instance.Playing);
+	}
+
 	// J15: landing on an enemy knocks it out and on a chest opens it, both bouncing the cart; the
 	// chest's ten gems fly into the cart; the kill and the chest count for their missions.
 	[Fact]
