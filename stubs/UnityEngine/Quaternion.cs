@@ -145,35 +145,6 @@ namespace UnityEngine
 			return Normalize(new Quaternion(a.x * u + b.x * s, a.y * u + b.y * s, a.z * u + b.z * s, a.w * u + b.w * s));
 		}
 
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			float d = Dot(a, b);
-			float sign = 1f;
-			if (d < 0f)
-			{
-				d = -d;
-				sign = -1f;
-			}
-			float wa = 1f - t, wb = t;
-			if (d < 0.9995f)
-			{
-				float theta = Mathf.Acos(d);
-				float sin = Mathf.Sin(theta);
-				wa = Mathf.Sin((1f - t) * theta) / sin;
-				wb = Mathf.Sin(t * theta) / sin;
-			}
-			wb *= sign;
-			return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			return angle == 0f ? to : SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
-		}
-
 		static Quaternion Normalize(Quaternion q)
 		{
 			float m = Mathf.Sqrt(Dot(q, q));

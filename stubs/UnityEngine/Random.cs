@@ -62,15 +62,5 @@ namespace UnityEngine
 			}
 		}
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				Vector2 p;
-				do p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-				while (p.sqrMagnitude > 1f);
-				return p;
-			}
-		}
 	}
 }

@@ -86,12 +86,6 @@ namespace UnityEngine
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z)); }
 		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) { return inDirection - 2f * Dot(inNormal, inDirection) * inNormal; }
 
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float n = Dot(onNormal, onNormal);
-			return n < Mathf.Epsilon ? zero : onNormal * (Dot(vector, onNormal) / n);
-		}
-
 		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
 		{
 			Vector3 d = target - current;

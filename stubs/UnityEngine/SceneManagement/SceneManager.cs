@@ -20,9 +20,5 @@ namespace UnityEngine.SceneManagement
 			Host.QueueLoad(-1, sceneName, mode == LoadSceneMode.Additive, false);
 		}
 
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-		{
-			return Host.QueueLoad(-1, sceneName, mode == LoadSceneMode.Additive, true);
-		}
 	}
 }
