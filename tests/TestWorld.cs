@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 // A fresh engine world for each test, and a serialized field read back (the example's Make.Set sets
@@ -22,21 +21,8 @@ static class TestWorld
 		return go;
 	}
 
-	static FieldInfo Field(Type type, string name)
-	{
-		for (Type t = type; t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null)
-			{
-				return f;
-			}
-		}
-		throw new MissingFieldException(type.Name, name);
-	}
-
 	public static object Get(this object target, string field)
 	{
-		return Field(target.GetType(), field).GetValue(target);
+		return Make.Field(target.GetType(), field).GetValue(target);
 	}
 }
