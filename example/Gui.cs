@@ -72,6 +72,7 @@ public static class Gui
 		MenuVideoButton video = Button<MenuVideoButton>("VideoButton", buttons.transform, "Intro");
 		video.introVideos = GameScene.Dwarfs;
 		Button<StartGameButton>("StartGameButton", buttons.transform, "Play").video = video;
+		Button<PlayGameButton>("PlayGameButton", buttons.transform, "Quick play");
 		Button<QuitGameButton>("QuitButton", buttons.transform, "Quit").videoButton = video;
 		Button<TabButton>("SettingsButton", buttons.transform, "Settings").panel = "SettingsPanel";
 		Button<TabButton>("ParentsButton", buttons.transform, "Parents").panel = "ParentsPanel";

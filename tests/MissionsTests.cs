@@ -59,14 +59,26 @@ public class MissionsTests
 		Assert.Equal(gems.ToString(), Play.Text("TotalGems"));
 	}
 
+	// J5: on a fresh start, with no mission yet, the greyed clipboard takes no press.
+	[Fact]
+	public void GreyedClipboardOpensNothing()
+	{
+		Play.Reset();
+		Play.Load(1);
+		Host.Step(30);
+		Program.Command("press MissionMenu");
+		Host.Step(60);
+		Assert.Null(GameObject.Find("MissionPanel"));
+		Assert.Equal("MenuPanel", GUIManager.instance.CurrentPanel);
+	}
+
 	// J5: the clipboard opens the missions view on its press only, so lifting the finger after Next
 	// (Return) has closed it does not open it again.
 	[Fact]
 	public void ClipboardOpensTheMissionsViewOnPressOnly()
 	{
 		Play.Reset();
-		Play.Load(1);
-		Host.Step(30);
+		LoadWithMissions();
 		UICamera.Press(GameObject.Find("MissionMenu"), Vector2.zero);
 		Assert.True(Play.Until(() => GameObject.Find("MissionPanel") != null && !GUIManager.instance.isFrozen, 60));
 		Program.Command("key Return");

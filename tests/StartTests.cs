@@ -35,19 +35,23 @@ public class StartTests
 		Assert.True(EventManager.Instance.IsPlaying("Music/MainMenu"));
 	}
 
-	// J4: the start button (or Space), then the missions screen's Next (or Return), starts a run whose
-	// distance grows on the HUD.
+	// J4: the start button (or Space), then the missions screen's Next (or Return), or the quick play
+	// button alone, starts a run whose distance grows on the HUD.
 	[Theory]
 	[InlineData("press StartGameButton", "press MissionsDoneButton")]
 	[InlineData("key Space", "key Return")]
+	[InlineData("press PlayGameButton", null)]
 	public void StartButtonOrSpaceStartsARun(string start, string next)
 	{
 		Play.Reset();
 		Play.Load(1);
 		Host.Step(30);
 		Program.Command(start);
-		Assert.True(Play.Until(() => GameObject.Find("MissionPanel") != null && !GUIManager.instance.isFrozen, 300));
-		Program.Command(next);
+		if (next != null)
+		{
+			Assert.True(Play.Until(() => GameObject.Find("MissionPanel") != null && !GUIManager.instance.isFrozen, 300));
+			Program.Command(next);
+		}
 		Assert.True(Play.Until(() => GameManager.instance.Playing, 600));
 		Assert.Equal("IngamePanel", GUIManager.instance.CurrentPanel);
 		Assert.True(EventManager.Instance.IsPlaying("Music/Game"));

@@ -2,7 +2,8 @@
 // it hands pointer input to the UI as NGUI does. The example and the tests drive the pointer through
 // Press, Drag and Release (there is no renderer to ray-cast into, so Press names the object under
 // the pointer, or null for empty screen). A press on an object that is active in the hierarchy and
-// has an enabled collider sends it OnPress(true); any other press goes to fallThrough. Drags send
+// has an enabled collider, and whose own UIWidget, if it has one, is enabled, sends it OnPress(true);
+// any other press goes to fallThrough. Drags send
 // OnDragStart once, then OnDrag(delta); the release sends OnDragEnd after a drag, OnPress(false),
 // then OnClick unless the pointer was dragged. Every message goes to the pressed object, without
 // requiring a receiver. The engine's mouse follows the same pointer.
@@ -27,7 +28,8 @@ public class UICamera : MonoBehaviour
 		Host.SetMouse(0, true, screenPos);
 		currentCamera = ((UICamera)FindObjectOfType(typeof(UICamera))).GetComponent<Camera>();
 		Collider col = target != null && target.activeInHierarchy ? target.GetComponent<Collider>() : null;
-		bool hit = col != null && col.enabled;
+		UIWidget widget = target != null ? target.GetComponent<UIWidget>() : null;
+		bool hit = col != null && col.enabled && (widget == null || widget.enabled);
 		pressedObject = hit ? target : fallThrough;
 		dragged = false;
 		Send("OnPress", true);

@@ -129,6 +129,7 @@ namespace UnityEngine
 
 		public static void Step()
 		{
+			RunLoads(true);
 			Time.BeginFrame(FrameTime);
 			Input.Latch();
 			RunStarts();
@@ -149,7 +150,7 @@ namespace UnityEngine
 			CallAll(Messages.OnGUI);
 			Coroutines.Run(Coroutines.Phase.EndOfFrame);
 			DestroyPending();
-			RunLoads();
+			RunLoads(false);
 			objects.RemoveAll(go => go.destroyed);
 			behaviours.RemoveAll(mb => mb.destroyed);
 		}
@@ -203,15 +204,21 @@ namespace UnityEngine
 			return op;
 		}
 
-		// Plain loads build at the end of the frame they were asked in. Async loads rise to 0.9 over three
-		// frames, wait for allowSceneActivation, then build, one after another in the order asked.
-		static void RunLoads()
+		// Plain loads build at the end of the frame they were asked in; those asked between frames (by the
+		// example or a test) build at the start of the next, before any script runs (plainOnly). Async
+		// loads rise to 0.9 over three frames, wait for allowSceneActivation, then build, one after
+		// another in the order asked.
+		static void RunLoads(bool plainOnly)
 		{
 			bool blocked = false;
 			foreach (AsyncOperation op in loads.ToArray())
 			{
 				if (op.async)
 				{
+					if (plainOnly)
+					{
+						continue;
+					}
 					if (blocked || op.progress < 0.9f || !op.allowSceneActivation)
 					{
 						op.progress = blocked ? op.progress : Mathf.Min(0.9f, op.progress + 0.3f);
