@@ -20,6 +20,7 @@ public class ScrollingWindow : MonoBehaviour
 	
 	private IEnumerator Show()
 	{
+		spriteIndex = 0;
 		for (int i = 0; i < sprites.Length; i++)
 		{
 			UISprite s =sprites[i];

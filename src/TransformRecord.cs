@@ -97,11 +97,8 @@ public class TransformRecord : MonoBehaviour
 			}
 			iterations++;
 			currentDistanceOffset -= currentSegmentDistance;
-			// Keeps the last segment length for interpolation once the remaining offset fits.
-			if(currentDistanceOffset > currentSegmentDistance)
-			{
-				currentSegmentDistance = Vector3.Distance(transformData[GetWrappedInt(iterator)].position, transformData[GetWrappedInt(iterator - 1)].position);
-			}
+			// Reads the new step's length, which the next test and the interpolation use.
+			currentSegmentDistance = Vector3.Distance(transformData[GetWrappedInt(iterator)].position, transformData[GetWrappedInt(iterator - 1)].position);
 		}
 		// A zero-length step means the object stood still; uses the sample directly to avoid
 		// dividing by zero.

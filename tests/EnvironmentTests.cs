@@ -29,7 +29,7 @@ public class EnvironmentTests
 		Assert.Contains(player.GetCurrentModule().name, modules.CurrentEnvironment.difficultyLevels.SelectMany(level => level.modules).Select(m => m.name));
 		foreach (ModuleSpline rail in player.GetCurrentModule().GetComponentsInChildren<ModuleSpline>())
 		{
-			Assert.Same(forest.splineMaterial, rail.GetComponent<MeshRenderer>().material);
+			Assert.Same(forest.splineMaterial, rail.GetComponent<MeshRenderer>().sharedMaterial);
 		}
 		Assert.True(player.GetPreviousModule().GetComponentInChildren<PooledArtObject>().Art != null);
 		Assert.True(Ride.Until(() => GameManager.instance.CurrentState == GameManager.GameState.GameOver, 3000, 0));

@@ -4,11 +4,14 @@ using Xunit;
 // J26: TransformPlayback follows the path TransformRecord keeps, at its distance behind.
 public class RecordPlaybackTests
 {
+	// Moves on a line by uneven steps (one, two, three lengths in turn), as a recorder's steps are.
 	class Mover : MonoBehaviour
 	{
+		int moves;
+
 		void FixedUpdate()
 		{
-			transform.position += new Vector3(0.1f, 0.05f, 0f);
+			transform.position += new Vector3(0.1f, 0.05f, 0f) * (1 + moves++ % 3);
 		}
 	}
 

@@ -243,6 +243,12 @@ public class SmallComponentsTests
 		Assert.Equal(new[] { 0, -2, -4, -1 }, new[] { sprites[0].depth, sprites[1].depth, sprites[2].depth, caption.depth });
 		Host.Step(100);
 		Assert.Equal(new[] { 0f, 1f, 1f }, new[] { sprites[0].alpha, sprites[1].alpha, sprites[2].alpha });
+		// Hidden and shown again mid-cycle, it starts over from the first slide.
+		window.SetActive(false);
+		window.SetActive(true);
+		Assert.Equal(new[] { 1f, 1f, 1f }, new[] { sprites[0].alpha, sprites[1].alpha, sprites[2].alpha });
+		Host.Step(100);
+		Assert.Equal(new[] { 0f, 1f, 1f }, new[] { sprites[0].alpha, sprites[1].alpha, sprites[2].alpha });
 		Host.Step(90);
 		Assert.Equal(new[] { 0f, 0f, 1f }, new[] { sprites[0].alpha, sprites[1].alpha, sprites[2].alpha });
 		Host.Step(90);

@@ -76,24 +76,36 @@ public class SplineScriptsTests
 		}
 	}
 
+	// Two riders sharing one material each show their own colour; the material asset keeps its own.
 	[Fact]
 	public void SplineAnimatorCustomValueBlendsItsColourFromTheNodesValues()
 	{
 		Spline spline = MakeSpline(Vector3.zero, new Vector3(10, 0, 0));
 		spline.SplineNodes[1].customValue = 1;
-		GameObject go = TestWorld.Inactive("Rider");
-		go.AddComponent<SplineAnimatorCustomValue>().spline = spline;
-		go.GetComponent<MeshRenderer>().material = new Material((Shader)null);
-		go.SetActive(true);
+		Material shared = new Material((Shader)null);
+		GameObject[] riders = new GameObject[2];
+		for (int i = 0; i < 2; i++)
+		{
+			riders[i] = TestWorld.Inactive("Rider" + i);
+			SplineAnimatorCustomValue rider = riders[i].AddComponent<SplineAnimatorCustomValue>();
+			rider.spline = spline;
+			rider.offSet = i * 0.5f;
+			riders[i].GetComponent<MeshRenderer>().material = shared;
+			riders[i].SetActive(true);
+		}
 
 		Host.Step(15);
-		Color c = go.GetComponent<Renderer>().material.color;
-		Assert.Equal(2.5f, go.transform.position.x, 2);
-		Assert.Equal(go.transform.position.x / 10, c.b, 4);
-		Assert.Equal(1 - c.b, c.r, 4);
+		Assert.Equal(2.5f, riders[0].transform.position.x, 2);
+		foreach (GameObject go in riders)
+		{
+			Color c = go.GetComponent<Renderer>().material.color;
+			Assert.Equal(go.transform.position.x / 10, c.b, 4);
+			Assert.Equal(1 - c.b, c.r, 4);
+		}
+		Assert.Equal(Color.white, shared.color);
 		Host.Step(60);
 
-		Assert.Equal(Color.blue, go.GetComponent<Renderer>().material.color);
+		Assert.Equal(Color.blue, riders[0].GetComponent<Renderer>().material.color);
 	}
 
 	[Fact]

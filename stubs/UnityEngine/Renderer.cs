@@ -7,10 +7,19 @@ namespace UnityEngine
 		public bool enabled = true;
 		public string sortingLayerName = "Default";
 		public Material sharedMaterial;
+		Material instance;
 
+		// As in Unity, the first read gives the renderer its own copy of the shared material.
 		public Material material
 		{
-			get { return sharedMaterial; }
+			get
+			{
+				if (sharedMaterial != null && sharedMaterial != instance)
+				{
+					instance = sharedMaterial = new Material(sharedMaterial);
+				}
+				return sharedMaterial;
+			}
 			set { sharedMaterial = value; }
 		}
 	}
@@ -37,6 +46,13 @@ namespace UnityEngine
 		public Material(Shader shader)
 		{
 			this.shader = shader;
+		}
+
+		public Material(Material source)
+		{
+			name = source.name + " (Instance)";
+			color = source.color;
+			shader = source.shader;
 		}
 	}
 
