@@ -86,7 +86,7 @@ public static class Gui
 		manager.anim.gameOverGemsLabel = Label("GameOverGems", menu, "");
 		manager.anim.gameOverGemsLabel.gameObject.AddComponent<ScoreLabelSubscriber>().Set("prefix", "").Set("suffix", " gems");
 		manager.anim.gameOverDistanceLabel = Make.Add<UIWidget>("GameOverDistance", menu);
-		Label("LastDistance", manager.anim.gameOverDistanceLabel.transform, "").gameObject.AddComponent<DistanceLabelSubscriber>();
+		Label("LastDistance", manager.anim.gameOverDistanceLabel.transform, "").gameObject.AddComponent<DistanceLabelSubscriber>().Set("suffix", " m").Set("distanceFormat", "0");
 		AnimationCurve rise = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
 		AnimationCurve fall = new AnimationCurve(new Keyframe(0, 1, -1, -1), new Keyframe(1, 0, -1, -1));
 		manager.anim.gemCounterAlphaIn = manager.anim.gemCounterScaleOut = manager.anim.gemCounterMoveSpeed = manager.anim.distanceCounterAlphaIn = rise;
@@ -136,7 +136,7 @@ public static class Gui
 	{
 		Transform hud = Panel("IngamePanel").transform;
 		Label("Score", hud, "").gameObject.AddComponent<ScoreLabelSubscriber>();
-		Label("Distance", hud, "").gameObject.AddComponent<DistanceLabelSubscriber>();
+		Label("Distance", hud, "").gameObject.AddComponent<DistanceLabelSubscriber>().Set("suffix", " m").Set("distanceFormat", "0");
 		MultiplierLabelSubscriber multiplier = Label("Multiplier", hud, "").gameObject.AddComponent<MultiplierLabelSubscriber>();
 		multiplier.bumpDuration = 0.3f;
 		multiplier.bumpCurve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, 1.5f), new Keyframe(1, 1));

@@ -29,7 +29,7 @@ public class AgeGateSelectable : MonoBehaviour {
 			AgeGateSelectable a = ((GameObject)Instantiate(gameObject)).GetComponent<AgeGateSelectable>();
 			a.transform.parent = transform.parent;
 			a.transform.localScale = Vector3.one;
-			a.transform.localPosition = transform.position+(Vector3.down*spacing*(x+1));
+			a.transform.localPosition = transform.localPosition+(Vector3.down*spacing*(x+1));
 			if(type == TimeType.Year){
 				a.GetComponent<UILabel>().text = (today-x).ToString();
 				a.timeValue = today-x;

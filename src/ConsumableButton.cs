@@ -8,8 +8,7 @@ public class ConsumableButton : MonoBehaviour
 	public UILabel amountLabel;
 	
 	/// <summary>
-	/// Stays null if the IAP name does not resolve, which guards in OnDestroy and UpdateVisuals
-	/// check for.
+	/// Stays null if the IAP name does not resolve, which OnPress and UpdateVisuals check for.
 	/// </summary>
 	private Consumable consumable;
 
@@ -17,13 +16,9 @@ public class ConsumableButton : MonoBehaviour
 
 	void OnDestroy()
 	{
-		// Events are subscribed in Start, after consumable is set, so they are removed only in
-		// that case.
-		if(consumable != null)
-		{
-			GameManager.onPostStartGame -= StartGame;
-			PlayerController.afterFirstModule -= Hide;
-		}
+		// Start subscribes the events whether or not consumable was found.
+		GameManager.onPostStartGame -= StartGame;
+		PlayerController.afterFirstModule -= Hide;
 	}
 	
 	void Start()

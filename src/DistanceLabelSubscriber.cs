@@ -34,7 +34,7 @@ public class DistanceLabelSubscriber : MonoBehaviour
     {
         if (GameManager.instance.Playing)
         {
-            labelText = distance.ToString();
+            labelText = distance.ToString(distanceFormat) + suffix;
         }
     }
     

@@ -1061,8 +1061,9 @@ public class GUIManager : MonoBehaviour
 
     public void RefreshCurrentTab(float openTime, float closeTime)
     {
-        BringOutPanel(CurrentTab, closeTime);
-        Delayer.DelaySeconds(closeTime, () => { BringInPanel(CurrentTab, openTime); });
+        string tab = CurrentTab;
+        BringOutPanel(tab, closeTime);
+        Delayer.DelaySeconds(closeTime, () => { BringInPanel(tab, openTime, true); });
     }
 
     public void AutoPause()

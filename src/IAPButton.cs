@@ -354,7 +354,7 @@ public class IAPButton : MonoBehaviour
 				{
 					bestValueIcon.SetActive(true);
 				}
-				else
+				else if (bestValueIcon != null)
 				{
 					bestValueIcon.SetActive(false);
 				}
@@ -427,6 +427,7 @@ public class IAPButton : MonoBehaviour
 		if (!InAppPurchaseHandler.Instance.productsFound && InAppPurchaseHandler.iapSupportTested && !InAppPurchaseHandler.iapSupported)
 		{
 			yield return GUIManager.instance.ShowError("In App Billing is not supported. Please update your Google Play client.", "OK", string.Empty);
+			yield break;
 		}
 		
 		GUIManager.instance.Freeze(true);

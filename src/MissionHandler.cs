@@ -376,7 +376,8 @@ public partial class MissionHandler : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		instance = null;
+		if(instance == this)
+			instance = null;
 		GameManager.onStartGame -= StartGame;
 	}
 	

@@ -10,11 +10,12 @@ public class OnPressSpecial : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The special action fires on release, and the isDown press calls the release handler.
+	/// The special action fires on the press, as the Shift key's does; the release calls the
+	/// release handler.
 	/// </summary>
 	void OnPress(bool isDown)
 	{
-		if (!isDown)
+		if (isDown)
 		{
 			inputManager.SpecialButtonPress();
 		} else {

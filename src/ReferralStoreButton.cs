@@ -21,7 +21,7 @@ public class ReferralStoreButton : MonoBehaviour
 		    AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent", new object[2] {
 		        jo, new AndroidJavaClass("com.mobilenetwork.referralstore.DMNReferralStoreActivity")}
 		    );
-		    int FLAG_ACTIVITY_CLEAR_TOP = 0x00010000;
+		    int FLAG_ACTIVITY_CLEAR_TOP = 0x04000000;
 		    intent.Call<AndroidJavaObject>("addFlags", FLAG_ACTIVITY_CLEAR_TOP);
 		 
 		    intent.Call<AndroidJavaObject>("putExtra",

@@ -399,8 +399,7 @@ public class SaveManager : MonoBehaviour
 		currentMissions = new int[] {-1, -1, -1};
 		currentMissionProgress = new float[3];
 
-		// MissionHandler.Instance is used here before the null check a few lines below.
-		completedMissions = new int[MissionHandler.Instance.Missions.Length];
+		completedMissions = new int[missionHandler.Missions.Length];
 		numberOfCompletedMissions = 0;
 		numberOfIssuedMissions = 0;
 		
@@ -411,6 +410,10 @@ public class SaveManager : MonoBehaviour
 		activeIAPs = new string[0];
 
 		consumables = new Dictionary<string, int>();
+		sentNotifications = false;
+		gemMultiplier = 0;
+		dwarfsEarlyAccess = false;
+		newlyCompletedMissions.Clear();
 		
 
 		

@@ -148,7 +148,7 @@ public class ScrollView : MonoBehaviour
 		{
 			while(items[selectedItemIndex].name == "Divider" || ignoredItems.Contains(selectedItemIndex))
 			{
-				SelectItem(selectedItemIndex + 1);
+				SelectItem((selectedItemIndex + 1) % items.Length);
 			}
 		}
 	}

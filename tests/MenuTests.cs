@@ -260,7 +260,7 @@ public class MenuTests
 		Assert.Equal(1, Time.timeScale);
 		Assert.True(EventManager.Instance.IsPlaying("Music/Game"));
 		Assert.Equal("IngamePanel", gui.CurrentPanel);
-		int distance = int.Parse(Play.Text("IngamePanel/Distance"));
+		int distance = Play.Number("IngamePanel/Distance");
 		Program.Command("key Escape");
 		Host.Step(30);
 		Assert.Equal(0, Time.timeScale);
@@ -268,7 +268,7 @@ public class MenuTests
 		Program.Command("press RestartGameButton");
 		Assert.True(Play.Until(() => gui.CurrentPanel == "IngamePanel" && !gui.isFrozen, 600));
 		Assert.True(PlayerController.Instance.IsPlaying());
-		Assert.True(int.Parse(Play.Text("IngamePanel/Distance")) < distance);
+		Assert.True(Play.Number("IngamePanel/Distance") < distance);
 		Assert.True(EventManager.Instance.IsPlaying("Music/Game"));
 		Program.Command("press PauseButton");
 		Program.Command("press QuitToMenuButton");

@@ -51,4 +51,10 @@ static class Play
 	{
 		return GameObject.Find(label).GetComponent<UILabel>().text;
 	}
+
+	// A distance label's number, without its unit.
+	public static int Number(string label)
+	{
+		return int.Parse(Text(label).Split(' ')[0]);
+	}
 }

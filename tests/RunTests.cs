@@ -24,7 +24,7 @@ public class RunTests
 		HashSet<string> modules = new HashSet<string>();
 		Ride.Until(() =>
 		{
-			int distance = int.Parse(Play.Text("IngamePanel/Distance"));
+			int distance = Play.Number("IngamePanel/Distance");
 			Assert.True(distance >= shown);
 			shown = distance;
 			fastest = Mathf.Max(fastest, player.TravelSpeed);
@@ -184,7 +184,7 @@ public class RunTests
 		Assert.Equal(gems + " gems", Play.Text("GameOverGems"));
 		Assert.True(Play.Until(() => GameObject.Find("MissionsDoneButton") != null && !GUIManager.instance.isFrozen, 600));
 		Assert.Equal(gems + 25, PlayerPrefs.GetInt("Gems"));
-		int distance = int.Parse(Play.Text("LastDistance"));
+		int distance = Play.Number("LastDistance");
 		Assert.True(distance > 100);
 		Assert.Equal(distance, (int)PlayerPrefs.GetFloat("Record"));
 		Assert.Equal(distance.ToString(), Play.Text("MenuPanel/Record"));
@@ -227,7 +227,7 @@ public class RunTests
 		Assert.True(Ride.Until(() => !GameManager.instance.Playing, 3000, 0));
 		Assert.Equal(beaten, Ride.Count("Dialog/Bashful/Record") == 1);
 		Assert.True(Play.Until(() => GameManager.instance.CurrentState == GameManager.GameState.Menu || GameObject.Find("MissionsDoneButton") != null, 900));
-		int distance = int.Parse(Play.Text("LastDistance")), kept = beaten ? distance : (int)record;
+		int distance = Play.Number("LastDistance"), kept = beaten ? distance : (int)record;
 		Assert.Equal(beaten, distance > record);
 		Assert.Equal(kept, (int)PlayerPrefs.GetFloat("Record"));
 		Assert.Equal(kept.ToString(), Play.Text("MenuPanel/Record"));

@@ -9,7 +9,7 @@ public class SpecialsTests
 {
 	// J13: riding fills the meter, a twentieth a second; full, the special button lights and, the first
 	// time, the special tutorial stops the ride until the lit button is pressed, which runs the special
-	// (the meter empty and still while it runs).
+	// as it goes down (the meter empty and still while it runs).
 	[Fact]
 	public void RidingFillsTheMeterAndTheLitButtonRunsTheSpecial()
 	{
@@ -28,7 +28,11 @@ public class SpecialsTests
 		float x = player.transform.position.x;
 		Host.Step(60);
 		Assert.Equal(x, player.transform.position.x);
-		Program.Command("press SpecialButton");
+		UICamera.Press(GameObject.Find("SpecialButton"), Vector2.zero);
+		Host.Step();
+		Assert.True(Posted("Dialog/Bashful/SpecialStart"));
+		UICamera.Release();
+		Host.Step();
 		Assert.Equal(1, Time.timeScale);
 		Assert.Null(GameObject.Find("SpecialActive"));
 		Assert.Equal(1, PlayerPrefs.GetInt("SpecialTutorialCompleted"));

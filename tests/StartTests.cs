@@ -56,8 +56,8 @@ public class StartTests
 		Assert.Equal("IngamePanel", GUIManager.instance.CurrentPanel);
 		Assert.True(EventManager.Instance.IsPlaying("Music/Game"));
 		Host.Step(60);
-		int distance = int.Parse(Play.Text("IngamePanel/Distance"));
+		int distance = Play.Number("IngamePanel/Distance");
 		Host.Step(60);
-		Assert.True(int.Parse(Play.Text("IngamePanel/Distance")) > distance);
+		Assert.True(Play.Number("IngamePanel/Distance") > distance);
 	}
 }

@@ -187,6 +187,20 @@ public class StoreTests
 		Assert.True(SaveManager.instance.Gems == 1010 && PlayerPrefs.GetInt("Gems") == 1010);
 	}
 
+	// Where the device reports billing unsupported, the store says so and asks for no purchase.
+	[Fact]
+	public void NoPurchaseWhereBillingIsUnsupported()
+	{
+		Menu(10);
+		Store("PackagesButton");
+		InAppPurchaseHandler.iapSupported = false;
+		BuyWithMoney("Gem Pack Small");
+		Assert.StartsWith("In App Billing is not supported.", Play.Text("DialogText"));
+		Press("DialogOk");
+		Host.Step(30);
+		Assert.False(GUIManager.instance.showingDialog || GUIManager.instance.isFrozen);
+	}
+
 	// An item only sold in a package leads to the packages; the paid package grants its gems and its
 	// contents, equipped, and saves them.
 	[Fact]
