@@ -17,8 +17,11 @@ public class MissionVisual : MonoBehaviour
 	
 	public void OnEnable()
 	{
-		// NOTE: Hack to prevent null reference exception in empty sandbox.
-		if(m == null)
+		// The first enable comes before Start.
+		m = MissionHandler.Instance;
+		// NOTE: Hack to prevent null reference exception in empty sandbox. An empty slot (-1, as
+		// after a quick play on a first start) has nothing to show.
+		if(m == null || m.CurrentMissions[missionIndex] == -1)
 		{
 			return;
 		}
