@@ -46,7 +46,8 @@ public class BranchingSplineDemo : MonoBehaviour {
 	/// <returns>A randomly chosen path</returns>
 	BranchingSplinePath JunctionController(BranchingSplineParameter currentParameter, List<BranchingSplinePath> possiblePaths){
 		// Picks a path by scaling Random.value. With 3 paths, a value of 0.5 gives index 1.
-		int choosenPathIndex = (int)(Random.value*possiblePaths.Count);
+		// A value of exactly 1 takes the last path.
+		int choosenPathIndex = Mathf.Min((int)(Random.value*possiblePaths.Count), possiblePaths.Count - 1);
 		return possiblePaths[choosenPathIndex];
 	}
 }

@@ -9,8 +9,7 @@ public class ContentManager : MonoBehaviour
 {
     private static ContentManager instance;
 	/// <summary>
-	/// Only one background stream is tracked at a time; a second call overwrites the sender of the
-	/// first.
+	/// The sender of the latest call; each stream keeps its own.
 	/// </summary>
 	private static UnityEngine.Object singletonStreamed;
 	
@@ -53,6 +52,7 @@ public class ContentManager : MonoBehaviour
 	
 	IEnumerator StreamBackground(string path, string[] texturePaths, float streamTime = 0)
 	{
+		GameObject target = sender;
 		// With streamTime 0 the textures are not preloaded and the prefab loads at once.
 		if(streamTime > 0)
 		{
@@ -65,7 +65,7 @@ public class ContentManager : MonoBehaviour
 		
 		// The sender gets a DoneLoading message with the loaded prefab, then the reference is
 		// cleared.
-		sender.SendMessage("DoneLoading", Resources.Load(path));
+		target.SendMessage("DoneLoading", Resources.Load(path));
 		sender = null;
 	}
 	

@@ -111,8 +111,7 @@ public class EnvironmentSwitchTrigger : TriggerBase
         PlayerController.Instance.GetNextModule().UpdateSplineMaterials();
         player.ConsiderNotFlyingAnymore();
 
-        // This wait is not scaled by animator speed.
-        yield return new WaitForSeconds(totalAnimationLength - warpDelay);
+        yield return new WaitForSeconds((totalAnimationLength - warpDelay) / animator.speed);
 
         // Parks the transition sprites away under the new environment before the old one is
         // unloaded.
@@ -147,6 +146,7 @@ public class EnvironmentSwitchTrigger : TriggerBase
     {
         StopAllCoroutines();
         hasTriggered = false;
+        loading = false;
         if (animator)
         {
             if(ModuleManager.Instance.CurrentEnvironment == ModuleManager.Instance.environments[ModuleManager.Instance.startEnvironmentIndex])

@@ -139,6 +139,7 @@ public class ModuleManager : MonoBehaviour
 
 			allModulesInKit.Add(environmentModuleKit.startModule);
 			allModulesInKit.Add(this.transitionModule);
+			environmentModuleKit.allModules = allModulesInKit.ToArray();
 		}
 		
 		GameManager.onPreStartGame += StartGame;
@@ -297,7 +298,12 @@ public class ModuleManager : MonoBehaviour
 		{
 			foreach (Module module in difficulty)
 			{
-				module.ReleaseModule();
+				// The arrays hold the prefabs; their instances are the ones on the track.
+				Module instance = GetModuleInstance(module);
+				if (instance != null)
+				{
+					instance.ReleaseModule();
+				}
 			}
 		}
 	}
@@ -397,7 +403,7 @@ public class ModuleManager : MonoBehaviour
 		public Module startModule;
 
 		public bool hidden;
-		private Module[] allModules;
+		internal Module[] allModules;
 
 		public float environmentTimeInterval = 30;
 		

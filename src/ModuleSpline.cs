@@ -128,7 +128,8 @@ public class ModuleSpline : MonoBehaviour
 		}
 		
 		// For example, density 2 on a spline of length 10 gives 20 points.
-		int verticeCount = Mathf.RoundToInt(density * spline.Length);
+		// At least two, the ends, so the collider has an edge.
+		int verticeCount = Mathf.Max(2, Mathf.RoundToInt(density * spline.Length));
 		Vector2[] vertices = new Vector2[verticeCount];
 		for (int i = 0; i < verticeCount; i++)
 		{

@@ -73,11 +73,6 @@ public class ObstacleBase : MonoBehaviour
 			return false;
 		}
 
-		// Enemies and chests report their own mission progress, so only plain obstacles count
-		// here.
-		if(this is ObstacleSplineMovement == false && this is ObstacleTreasureChest == false) {
-			MissionHandler.Instance.AddProgress(MissionHandler.TaskType.Obstacle, 1);
-		}
 		if (other != null)
 		{
 			CartObstacleHandler handler = other.GetComponent<CartObstacleHandler>();
@@ -92,6 +87,12 @@ public class ObstacleBase : MonoBehaviour
 				
 				SoundManager.PlaySoundEvent("SFX/General/HitObstacle");
 			}
+		}
+
+		// Enemies and chests report their own mission progress, so only plain obstacles count
+		// here.
+		if(this is ObstacleSplineMovement == false && this is ObstacleTreasureChest == false) {
+			MissionHandler.Instance.AddProgress(MissionHandler.TaskType.Obstacle, 1);
 		}
 
 		// Set before the coroutine so a second contact during the knock-away is ignored.

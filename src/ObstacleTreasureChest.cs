@@ -110,6 +110,7 @@ public class ObstacleTreasureChest : ObstacleBase
 			CartObstacleHandler pObh = other.GetComponent<CartObstacleHandler>();
 			if (pObh != null && pObh.enabled)
 			{
+				hasTriggered = true;
                 tutorialArrow.SetActive(false);
 				// Stomping while falling opens the chest and bounces; a side hit only knocks it
 				// away unless the player auto-opens chests.

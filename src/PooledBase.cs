@@ -18,8 +18,9 @@ public class PooledBase : MonoBehaviour {
 
 	void Start()
 	{
-		// Hidden on its first frame so a fresh copy stays unused until a pool activates it.
-		gameObject.SetActive(false);
+		// Hidden on its first frame so a fresh copy stays unused until a pool activates it; one
+		// handed out before then stays.
+		gameObject.SetActive(isActive);
 	}
 
 	public bool IsActive()

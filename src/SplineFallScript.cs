@@ -88,6 +88,7 @@ public class SplineFallScript : MonoBehaviour
 			fallSpeed += fallAcceleration * Time.fixedDeltaTime;
 			transform.Translate(Vector3.down * fallSpeed * Time.fixedDeltaTime);
 
+            alternator = 1;
             foreach (Transform t in fallingSupports)
             {
                 // Flips sign per support so neighbouring supports drift and spin in opposite

@@ -26,6 +26,12 @@ public class MenuTests
 		Assert.True(Play.Until(() => PlayerController.Instance.IsPlaying() && !GUIManager.instance.isFrozen, 600));
 	}
 
+	// The modules shared by every environment that are placed on the track.
+	static Module[] Shared()
+	{
+		return Array.FindAll(UnityEngine.Object.FindObjectsOfType<Module>(), m => m.name.EndsWith("_Any") && m.IsActive());
+	}
+
 	// Until the carousel rests on the named dwarf and takes drags again.
 	static bool Selected(string dwarf)
 	{
@@ -242,7 +248,8 @@ public class MenuTests
 	}
 
 	// J9: the pause button (or Escape) stops time and the audio and brings in the pause panel; resume
-	// goes on; restart starts a new run; the menu button ends it and brings the menu back.
+	// goes on; restart starts a new run; the menu button ends it, takes its modules off the track and
+	// brings the menu back.
 	[Fact]
 	public void PauseResumeRestartAndBackToTheMenu()
 	{
@@ -270,9 +277,11 @@ public class MenuTests
 		Assert.True(PlayerController.Instance.IsPlaying());
 		Assert.True(Play.Number("IngamePanel/Distance") < distance);
 		Assert.True(EventManager.Instance.IsPlaying("Music/Game"));
+		Assert.True(Play.Until(() => Shared().Length > 0, 1200));
 		Program.Command("press PauseButton");
 		Program.Command("press QuitToMenuButton");
 		Assert.True(Play.Until(() => gui.CurrentPanel == "MenuPanel" && !gui.isFrozen, 600));
+		Assert.Empty(Shared());
 		Assert.Equal(GameManager.GameState.Menu, GameManager.instance.CurrentState);
 		Assert.Equal(1, Time.timeScale);
 		Assert.True(EventManager.Instance.IsPlaying("Music/MainMenu"));

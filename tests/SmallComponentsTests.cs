@@ -119,13 +119,21 @@ public class SmallComponentsTests
 		GameObject background = TestWorld.Inactive("Cave");
 		Host.RegisterResource("Backgrounds/Cave", background);
 		BackgroundReceiver receiver = new GameObject("Environment").AddComponent<BackgroundReceiver>();
+		GameObject sea = TestWorld.Inactive("Sea");
+		Host.RegisterResource("Backgrounds/Sea", sea);
+		BackgroundReceiver next = new GameObject("Next").AddComponent<BackgroundReceiver>();
 
 		ContentManager.LoadBackgroundPrefab("Backgrounds/Cave", new[] { "Textures/Rock", "Textures/Sky" }, receiver.gameObject, 1f);
 		Host.Step(50);
 		Assert.Null(receiver.loaded);
+		// A second stream started while the first goes on: each sender gets its own.
+		ContentManager.LoadBackgroundPrefab("Backgrounds/Sea", new[] { "Textures/Sand" }, next.gameObject, 0.5f);
 		Host.Step(15);
 
 		Assert.Same(background, receiver.loaded);
+		Assert.Null(next.loaded);
+		Host.Step(20);
+		Assert.Same(sea, next.loaded);
 	}
 
 	[Fact]
