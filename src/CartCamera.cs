@@ -82,7 +82,7 @@ public class CartCamera : MonoBehaviour {
 	
 		offset = initialOffset;
 		if(targetTransform != null)
-			initialPosition = Vector3.zero;
+			initialPosition = targetTransform.position;
 		
 		// Reset the platform and camera to the active type
 		targetY = initialPosition.y + offset.y;
@@ -102,8 +102,8 @@ public class CartCamera : MonoBehaviour {
 	// with the character
 	void FixedUpdate(){
 		if(playerController.IsDead() || !playerController.IsPlaying()){
-			// When dead or not playing, the camera keeps drifting with its last per-step
-			// displacement instead of stopping at once.
+			// When dead or not playing, the camera keeps drifting with its last velocity instead of
+			// stopping at once.
 			transform.position += velocity * Time.fixedDeltaTime;
 			// Keeps 0.2 of the drift per second of fixed time, so after one second only a fifth of
 			// the motion is left.
@@ -144,14 +144,13 @@ public class CartCamera : MonoBehaviour {
 				// Time to interpolate if we are too far away from the actual position
 				currentY = Mathf.SmoothDamp(currentY, smoothDampTargetY, ref yVelocity, interpolationTargetTime, interpolationMaxSpeed);
 				
-				transform.position = new Vector3(targetTransform.position.x + offset.x, currentY + offset.y, offset.z) + shakeOffset;
+				transform.position = new Vector3(targetTransform.position.x + offset.x, currentY, offset.z) + shakeOffset;
 			} else {
 				transform.position = new Vector3(targetTransform.position.x, targetTransform.position.y, 0f) + offset + shakeOffset;
 			}
 			
-			// Stored as displacement per step, not per second, yet used above as a per-second
-			// velocity.
-			velocity = transform.position - previousPosition;
+			// Per second, as the drift above uses it.
+			velocity = (transform.position - previousPosition) / Time.fixedDeltaTime;
 		}
 	}
 	
@@ -216,6 +215,8 @@ public class CartCamera : MonoBehaviour {
 			// Uses RealTime, so the shake keeps time with a paused or scaled game clock. A
 			// buildupTime of 0 makes the timer infinite at once and ends the ramp in one frame.
 			timer += RealTime.deltaTime/buildupTime;
+			// A stronger shake asked for meanwhile raised shakePower; it becomes the target.
+			power = Vector2.Max(power, shakePower);
 			shakePower = Vector2.Lerp(initialShakePower, power, timer);
 			shakeOffset = Mathf.Sin(RealTime.time * speed) * shakePower;
 			yield return 0;
@@ -230,8 +231,8 @@ public class CartCamera : MonoBehaviour {
 			yield return 0;
 		}
 		
-		// shakeOffset keeps its last value and is not zeroed, so the final offset stays in the
-		// camera position.
+		// The camera goes back to its place.
+		shakeOffset = Vector3.zero;
 		shakePower = Vector2.zero;
 		
 		shaking = false;

@@ -459,11 +459,11 @@ public class CartDoc : CartBase
 				chopperSoundPlaying = false;
 			}
 
-			//don't forget to turn off the always grounded flag, otherwise you'll loop into the ground!	Idiot!
-			CartCamera.Instance.SetAlwaysGrounded( false );
-
 			yield return new WaitForFixedUpdate();
 		}
+
+		//don't forget to turn off the always grounded flag, otherwise you'll loop into the ground!	Idiot!
+		CartCamera.Instance.SetAlwaysGrounded( false );
 
 		//special's timer ran out or it was cancelled.	Kill the all engine sounds.	death sound will play seperately
 		

@@ -255,6 +255,8 @@ public class CartSleepy : CartBase
             yield return new WaitForFixedUpdate();
         }
 
+        // A dream cancelled between the alarms leaves the tick playing.
+        SoundManager.StopSound(sounds.alarmTick);
         if (softAlarmObject)
         {
             softAlarmObject.SetActive(false);

@@ -95,6 +95,10 @@ public class DopeySpecialCharacter : MonoBehaviour
         InputManager.onRightSidePress -= DoJump;
         InputManager.onLeftSidePress -= DoJump;
 		GameManager.onStartGame -= StartGame;
+        if (referenceTransform != null)
+        {
+            Destroy(referenceTransform.gameObject);
+        }
     }
 
     void Start()
@@ -293,13 +297,15 @@ public class DopeySpecialCharacter : MonoBehaviour
             // nearest in that module.
             if (passedTime > 0 && currentSpline != null)
             {
-                // Pick next spline
+                // Pick next spline; a spline from the lookup sets passedTime as its own parameter.
+                bool lookedUp = false;
                 if(currentSpline.module == PlayerController.Instance.GetCurrentModule())
                 {
                     currentSpline = PlayerController.Instance.GetNextModule().FindIntersectingSpline(currentSpline);
                     if (currentSpline == null)
                     {
                         currentSpline = PlayerController.Instance.GetNextModule().GetSpline(transform.position, lastPosition, ref passedTime, false);
+                        lookedUp = true;
                     }
                 }
                 else
@@ -308,12 +314,13 @@ public class DopeySpecialCharacter : MonoBehaviour
                     if (currentSpline == null)
                     {
                         currentSpline = PlayerController.Instance.GetCurrentModule().GetSpline(transform.position, lastPosition, ref passedTime, false);
+                        lookedUp = true;
                     }
                 }
 
                 //Recalculate time for new spline
 
-                if (currentSpline != null)
+                if (currentSpline != null && !lookedUp)
                 {
                     // Leftover parameter rescaled by length: 0.1 of a 50-long spline is 5 units,
                     // which is 0.25 of a 20-long one.

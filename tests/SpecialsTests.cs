@@ -179,7 +179,8 @@ public class SpecialsTests
 	}
 
 	// J13 Sneezy: the sneeze holds the cart a moment, invincible, then shoots it off well above its top
-	// speed; within the second it has slowed back and the meter fills again.
+	// speed, shaking the camera; within the second it has slowed back, the meter fills again and the
+	// camera is back in its place.
 	[Fact]
 	public void SneezyShootsOffWithTheSneeze()
 	{
@@ -196,6 +197,8 @@ public class SpecialsTests
 		UISlider meter = GameObject.Find("SpecialBar").GetComponent<UISlider>();
 		Assert.True(Play.Until(() => meter.value > 0, 120));
 		Assert.True(player.TravelSpeed < top && Marked(6));
+		Assert.True(Play.Until(() => !(bool)CartCamera.Instance.Get("shaking"), 60));
+		Assert.Equal(Vector3.zero, CartCamera.Instance.Get("shakeOffset"));
 	}
 
 	// J20: consumables owned and chosen with their buttons before the first module is passed are spent
