@@ -311,6 +311,30 @@ public class MenuTests
 		Assert.False(PauseButton.paused);
 	}
 
+	// A first start's quick play has no missions yet: the pause panel shows its empty slots without an
+	// error.
+	[Fact]
+	public void PauseAfterAFirstQuickPlayShowsNoMissions()
+	{
+		GUIManager gui = Menu();
+		Program.Command("press PlayGameButton");
+		Assert.True(Play.Until(() => PlayerController.Instance.IsPlaying() && !gui.isFrozen, 600));
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try
+		{
+			Program.Command("press PauseButton");
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.Equal("PausePanel", gui.CurrentPanel);
+		Assert.Equal("", Play.Text("PauseMission0"));
+		Assert.DoesNotContain("Exception", output.ToString());
+	}
+
 	// Escape does not ask to quit while a dialog or a listed panel is open.
 	[Theory]
 	[InlineData("press SettingsButton")]
