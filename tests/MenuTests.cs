@@ -333,6 +333,8 @@ public class MenuTests
 		Assert.Equal("PausePanel", gui.CurrentPanel);
 		Assert.Equal("", Play.Text("PauseMission0"));
 		Assert.DoesNotContain("Exception", output.ToString());
+		Program.Command("press ResumeButton");
+		Assert.False(PauseButton.paused);
 	}
 
 	// Escape does not ask to quit while a dialog or a listed panel is open.

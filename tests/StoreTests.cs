@@ -193,12 +193,20 @@ public class StoreTests
 	{
 		Menu(10);
 		Store("PackagesButton");
+		// The flag is static: the next start must find billing supported, as every other test does.
 		InAppPurchaseHandler.iapSupported = false;
-		BuyWithMoney("Gem Pack Small");
-		Assert.StartsWith("In App Billing is not supported.", Play.Text("DialogText"));
-		Press("DialogOk");
-		Host.Step(30);
-		Assert.False(GUIManager.instance.showingDialog || GUIManager.instance.isFrozen);
+		try
+		{
+			BuyWithMoney("Gem Pack Small");
+			Assert.StartsWith("In App Billing is not supported.", Play.Text("DialogText"));
+			Press("DialogOk");
+			Host.Step(30);
+			Assert.False(GUIManager.instance.showingDialog || GUIManager.instance.isFrozen);
+		}
+		finally
+		{
+			InAppPurchaseHandler.iapSupported = true;
+		}
 	}
 
 	// An item only sold in a package leads to the packages; the paid package grants its gems and its
