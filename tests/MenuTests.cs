@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Fabric;
 using UnityEngine;
 using Xunit;
@@ -319,20 +318,10 @@ public class MenuTests
 		GUIManager gui = Menu();
 		Program.Command("press PlayGameButton");
 		Assert.True(Play.Until(() => PlayerController.Instance.IsPlaying() && !gui.isFrozen, 600));
-		TextWriter console = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try
-		{
-			Program.Command("press PauseButton");
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
+		string output = Play.Printed(() => Program.Command("press PauseButton"));
 		Assert.Equal("PausePanel", gui.CurrentPanel);
 		Assert.Equal("", Play.Text("PauseMission0"));
-		Assert.DoesNotContain("Exception", output.ToString());
+		Assert.DoesNotContain("Exception", output);
 		Program.Command("press ResumeButton");
 		Assert.False(PauseButton.paused);
 	}
@@ -368,11 +357,8 @@ public class MenuTests
 	{
 		GUIManager gui = Menu();
 		Program.Command("press ParentsButton");
-		TextWriter console = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
 		string closed = null;
-		try
+		string output = Play.Printed(() =>
 		{
 			Program.Command("press WebLinkButton");
 			Program.Command("press EmailCaptureButton");
@@ -381,14 +367,10 @@ public class MenuTests
 			Host.Step();
 			Program.Command("press ReferralStoreButton");
 			GIEmailCapture.OpenEmailCapturePopup(message => closed = message);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		Assert.Contains("OpenURL: http://books.example/" + Environment.NewLine, output.ToString());
-		Assert.Contains("OpenURL: http://books.example/email/default.html", output.ToString());
-		Assert.Contains("Android: com.unity3d.player.UnityPlayer.currentActivity.startActivity(android.content.Intent)", output.ToString());
+		});
+		Assert.Contains("OpenURL: http://books.example/" + Environment.NewLine, output);
+		Assert.Contains("OpenURL: http://books.example/email/default.html", output);
+		Assert.Contains("Android: com.unity3d.player.UnityPlayer.currentActivity.startActivity(android.content.Intent)", output);
 		Assert.Equal("", closed);
 		Host.Step();
 		Assert.Null(GameObject.Find("GIEmailCapture"));

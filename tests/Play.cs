@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +51,23 @@ static class Play
 	public static string Text(string label)
 	{
 		return GameObject.Find(label).GetComponent<UILabel>().text;
+	}
+
+	// What the steps print to standard output.
+	public static string Printed(Action steps)
+	{
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try
+		{
+			steps();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return output.ToString();
 	}
 
 	// A distance label's number, without its unit.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -193,24 +192,17 @@ public class SmallComponentsTests
 	[Fact]
 	public void LoggerAndErrorPrintTheirPrefixes()
 	{
-		StringWriter output = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(output);
-		try
+		string output = Play.Printed(() =>
 		{
 			NestedDelayer script = new GameObject("Helper").AddComponent<NestedDelayer>();
 			Logger.DisplayObj(script, "{0} carts", 7);
 			Assert.True(Error.Display(true, "lost {0}", "gem"));
 			Assert.False(Error.Display(false, "never"));
 			Error.DisplayObj(script, "bad {0}", 1);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
+		});
 
 		Assert.Equal(new[] { "NestedDelayer[Helper]: 7 carts", "Error: ERROR: lost gem", "Error: ERROR IN NestedDelayer[Helper]: bad 1" },
-			output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
+			output.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
 	}
 
 	[Fact]
