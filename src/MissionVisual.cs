@@ -10,14 +10,9 @@ public class MissionVisual : MonoBehaviour
 	
 	MissionHandler m;
 	
-	void Start()
-	{
-		m = MissionHandler.Instance;
-	}
-	
 	public void OnEnable()
 	{
-		// The first enable comes before Start.
+		// Read on every enable, the first one (which comes before any Start) included.
 		m = MissionHandler.Instance;
 		// NOTE: Hack to prevent null reference exception in empty sandbox. An empty slot (-1, as
 		// after a quick play on a first start) has nothing to show.
