@@ -57,13 +57,13 @@ public class StartGameButton : MonoBehaviour
 		
 		bool showingDialog = GUIManager.instance.showingDialog;
 		bool frozen = GUIManager.instance.isFrozen;
-		string currentTap = GUIManager.instance.CurrentTab;
+		string currentTab = GUIManager.instance.CurrentTab;
 		GameManager.GameState currentState = GameManager.instance.CurrentState;
 		bool missionsDone = MissionHandler.Instance.isDoneWatchingMissions;
 		
 		if(showingDialog ||
 		frozen ||
-		!string.IsNullOrEmpty(currentTap) ||
+		!string.IsNullOrEmpty(currentTab) ||
 		currentState != GameManager.GameState.Menu ||
 		!missionsDone)
 		{
