@@ -576,9 +576,9 @@ public class ScrollView : MonoBehaviour
 		StartCoroutine(ShowUnselectedRoutine(duration, 1));
 	}
 	
-	IEnumerator ShowUnselectedRoutine(float duration, int dwarf)
+	IEnumerator ShowUnselectedRoutine(float duration, int side)
 	{
-		int index = selectedItemIndex + dwarf;
+		int index = selectedItemIndex + side;
 		
 		if(index == -1)
 		{
@@ -601,7 +601,7 @@ public class ScrollView : MonoBehaviour
 
 		float start = items[index].transform.position.x;
 
-		float target = (float)itemSpacing * dwarf;
+		float target = (float)itemSpacing * side;
 
 		while(timer < 1)
 		{
