@@ -357,7 +357,7 @@ public class ScrollView : MonoBehaviour
 					maxMargin--;
 				}
 
-				maxLimit = -(float)(itemSpacing) * (float)(items.Length - 1 + maxMargin - smallFields.Count / 2) / scrollParent.lossyScale.x;
+				maxLimit = -itemSpacing * (float)(items.Length - 1 + maxMargin - smallFields.Count / 2) / scrollParent.lossyScale.x;
 
 
 				// Then the min limit
@@ -367,7 +367,7 @@ public class ScrollView : MonoBehaviour
 					minMargin--;
 				}
 
-				minLimit = (float)(itemSpacing) * (float)minMargin / scrollParent.lossyScale.x;
+				minLimit = itemSpacing * (float)minMargin / scrollParent.lossyScale.x;
 
 				// <<< Done with calculation of limits for this frame.
 
@@ -601,7 +601,7 @@ public class ScrollView : MonoBehaviour
 
 		float start = items[index].transform.position.x;
 
-		float target = (float)itemSpacing * side;
+		float target = itemSpacing * side;
 
 		while(timer < 1)
 		{
