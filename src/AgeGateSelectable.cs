@@ -24,18 +24,18 @@ public class AgeGateSelectable : MonoBehaviour {
 			iterations = 31;
 		}
 
-		int today = System.DateTime.Today.Year;
+		int thisYear = System.DateTime.Today.Year;
 		for(int x=0;x<iterations;x++){
-			AgeGateSelectable a = ((GameObject)Instantiate(gameObject)).GetComponent<AgeGateSelectable>();
-			a.transform.parent = transform.parent;
-			a.transform.localScale = Vector3.one;
-			a.transform.localPosition = transform.localPosition+(Vector3.down*spacing*(x+1));
+			AgeGateSelectable copy = ((GameObject)Instantiate(gameObject)).GetComponent<AgeGateSelectable>();
+			copy.transform.parent = transform.parent;
+			copy.transform.localScale = Vector3.one;
+			copy.transform.localPosition = transform.localPosition+(Vector3.down*spacing*(x+1));
 			if(type == TimeType.Year){
-				a.GetComponent<UILabel>().text = (today-x).ToString();
-				a.timeValue = today-x;
+				copy.GetComponent<UILabel>().text = (thisYear-x).ToString();
+				copy.timeValue = thisYear-x;
 			}else{
-				a.GetComponent<UILabel>().text = (x+1).ToString();
-				a.timeValue = x+1;
+				copy.GetComponent<UILabel>().text = (x+1).ToString();
+				copy.timeValue = x+1;
 			}
 		}
 		timeValue = -1;
