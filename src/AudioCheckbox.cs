@@ -16,10 +16,10 @@ public class AudioCheckbox : MonoBehaviour {
 	}
 
 	void Awake(){
-		foreach(GroupComponent a in soundGroups){
+		foreach(GroupComponent group in soundGroups){
 			// Every group takes the setting saved under the first group's name, defaulting to
 			// unmuted.
-			a.Mute = !SaveManager.instance.LoadSetting(soundGroups[0].name,true);
+			group.Mute = !SaveManager.instance.LoadSetting(soundGroups[0].name,true);
 		}
 		// Changed is ignored for two frames, so setting the toggle in OnEnable neither plays a
 		// sound nor saves.
@@ -35,8 +35,8 @@ public class AudioCheckbox : MonoBehaviour {
 		if(!started){
 			return;
 		}
-		foreach(GroupComponent a in soundGroups){
-			a.Mute = !UIToggle.current.value;
+		foreach(GroupComponent group in soundGroups){
+			group.Mute = !UIToggle.current.value;
 		}
 		SoundManager.PlaySoundEvent((UIToggle.current.value)?"SFX/UI/SelectGeneral":"SFX/UI/SelectCancel");
 		SaveManager.instance.SaveSetting(soundGroups[0].name,chk.value);
