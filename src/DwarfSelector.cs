@@ -21,23 +21,23 @@ public class DwarfSelector : ScrollView{
 		baseScale = cartScale;
 
 		for(int x=0;x<originals.Length;x++){
-			CartBase a = originals[x];
-			GameObject go = (GameObject)Instantiate(a.gameObject);
-			CartBase c = go.GetComponent<CartBase>();
+			CartBase original = originals[x];
+			GameObject go = (GameObject)Instantiate(original.gameObject);
+			CartBase copiedCart = go.GetComponent<CartBase>();
 			go.transform.parent = scrollParent;
 			MenuDwarf cart = go.AddComponent<MenuDwarf>();
 			BoxCollider col = go.AddComponent<BoxCollider>();
 			UIWidget w = go.AddComponent<UIWidget>();
 			w.depth = 5;
 			cart.maxDelta = maxDelta;
-			cart.niceName = c.niceName;
-			cart.connectedDwarf = a;
+			cart.niceName = copiedCart.niceName;
+			cart.connectedDwarf = original;
 			cart.SetScrollView(this);
-			cart.wheels = c.wheels;
-			foreach(GameObject h in c.hideInMenu){
+			cart.wheels = copiedCart.wheels;
+			foreach(GameObject h in copiedCart.hideInMenu){
 				Destroy(h);
 			}
-			Destroy(c);
+			Destroy(copiedCart);
 			items[x] = go.transform;
 			dwarfs[x] = cart;
 			// Carts at or past DwarfsUnlocked get the silhouette. For example, 3 unlocked veils
