@@ -341,30 +341,30 @@ public class GUIManager : MonoBehaviour
 
     public void ShowDwarfLockedMessage()
     {
-        string str = string.Empty;
+        string message = string.Empty;
         // Selected index 0 and indexes past 6 leave the text empty and still show the prompt.
         switch (CartManager.instance.dwarfSelector.GetSelectedIndex())
         {
             case 1:
-                str = "This character is not available. Check back on June 19! You can also unlock him in the shop!";
+                message = "This character is not available. Check back on June 19! You can also unlock him in the shop!";
                 break;
             case 2:
-                str = "This character is not available. Check back on June 23! You can also unlock him in the shop!";
+                message = "This character is not available. Check back on June 23! You can also unlock him in the shop!";
                 break;
             case 3:
-                str = "This character is not available. Check back on June 26! You can also unlock him in the shop!";
+                message = "This character is not available. Check back on June 26! You can also unlock him in the shop!";
                 break;
             case 4:
-                str = "This character is not available. Check back on June 30! You can also unlock him in the shop!";
+                message = "This character is not available. Check back on June 30! You can also unlock him in the shop!";
                 break;
             case 5:
-                str = "This character is not available. Check back on July 3! You can also unlock him in the shop!";
+                message = "This character is not available. Check back on July 3! You can also unlock him in the shop!";
                 break;
             case 6:
-                str = "This character is not available. Check back on July 7! You can also unlock him in the shop!";
+                message = "This character is not available. Check back on July 7! You can also unlock him in the shop!";
                 break;
         }
-        instance.ShowShopPrompt(str);
+        instance.ShowShopPrompt(message);
     }
 
     public UIButton dialogYesButton;
