@@ -791,7 +791,6 @@ public class GUIManager : MonoBehaviour
         float cartLandDuration = 0.6f;
         float gemFlyDuration = 0.4f;
         float watchRecordDuration = 1.0f;
-        float recordUpdateDuration = 0.5f;
         float lampOnDuration = 0.5f;
 
         if (gems == 0)
@@ -862,7 +861,6 @@ public class GUIManager : MonoBehaviour
 
         while (timer < 1 && !skipGameOverScreen)
         {
-            Vector3 startPos = anim.gameOverDistanceLabel.transform.position;
             anim.gameOverDistanceLabel.alpha = Mathf.Lerp(0, 1, anim.distanceCounterAlphaIn.Evaluate(timer));
             timer += Time.deltaTime / gemFlyDuration;
             yield return 0;
