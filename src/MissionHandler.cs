@@ -462,7 +462,7 @@ public partial class MissionHandler : MonoBehaviour {
 			return;
 		}
 
-		bool passesCheckup = false;
+		bool isDuplicate = false;
 		for (int i = 0; i < missions.Length; i++)
 		{
 			Mission m = missions[i];
@@ -480,20 +480,20 @@ public partial class MissionHandler : MonoBehaviour {
 			foreach(int mis in currentMissions)
 				if(i == mis)
 				{
-					passesCheckup = true;
+					isDuplicate = true;
 					break;
 				}
 
 			foreach(int mis in justRemovedMissions)
 				if(i == mis)
 				{
-					passesCheckup = true;
+					isDuplicate = true;
 					break;
 				}			
 
-			if(passesCheckup)
+			if(isDuplicate)
 			{
-				passesCheckup = false;
+				isDuplicate = false;
 				continue;
 			}
 
