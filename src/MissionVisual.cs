@@ -8,24 +8,24 @@ public class MissionVisual : MonoBehaviour
 	public UILabel rewardLabel;
 	public UISprite missionIcon;
 	
-	MissionHandler m;
+	MissionHandler handler;
 	
 	public void OnEnable()
 	{
 		// Read on every enable, the first one (which comes before any Start) included.
-		m = MissionHandler.Instance;
+		handler = MissionHandler.Instance;
 		// NOTE: Hack to prevent null reference exception in empty sandbox. An empty slot (-1, as
 		// after a quick play on a first start) has nothing to show.
-		if(m == null || m.CurrentMissions[missionIndex] == -1)
+		if(handler == null || handler.CurrentMissions[missionIndex] == -1)
 		{
 			return;
 		}
 		
-		MissionHandler.Mission msg = m.Missions[m.CurrentMissions[missionIndex]];
-		missionDescription.text = msg.description;
-		completedIcon.gameObject.SetActive(msg.isCompleted);
-		rewardLabel.text = msg.reward.ToString();
-		missionIcon.spriteName = msg.sprite.spriteName;
-		missionIcon.SetRect(missionIcon.transform.localPosition.x - msg.sprite.localSize.x / 2, missionIcon.transform.localPosition.y - msg.sprite.localSize.y / 2, msg.sprite.localSize.x,  msg.sprite.localSize.y);
+		MissionHandler.Mission mission = handler.Missions[handler.CurrentMissions[missionIndex]];
+		missionDescription.text = mission.description;
+		completedIcon.gameObject.SetActive(mission.isCompleted);
+		rewardLabel.text = mission.reward.ToString();
+		missionIcon.spriteName = mission.sprite.spriteName;
+		missionIcon.SetRect(missionIcon.transform.localPosition.x - mission.sprite.localSize.x / 2, missionIcon.transform.localPosition.y - mission.sprite.localSize.y / 2, mission.sprite.localSize.x,  mission.sprite.localSize.y);
 	}
 }
