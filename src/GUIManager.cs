@@ -733,7 +733,7 @@ public class GUIManager : MonoBehaviour
     {
         FlurryHandler.TrackPageView("MenuPanel", true);
         yield return AssetManager.instance.LoadMenuArt(false);
-        yield return ModuleManager.Instance.MassInstanatiateModules(2);
+        yield return ModuleManager.Instance.MassInstantiateModules(2);
 
         BringInPanel("MenuPanel");
         TweenPanel("MenuPanel", false, 0);

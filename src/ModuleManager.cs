@@ -350,7 +350,7 @@ public class ModuleManager : MonoBehaviour
 		return null;
 	}
 	
-	public Coroutine MassInstanatiateModules(float timeAllowed)
+	public Coroutine MassInstantiateModules(float timeAllowed)
 	{
 		return StartCoroutine(MassInstantiateRoutine(timeAllowed));
 	}

@@ -40,7 +40,7 @@ public class QuitToMenuButton : MonoBehaviour
 		guiManager.BringInMissionsWithNextPanel();
 
 		float timeLeft = 3f - (Time.time - startTime);
-		yield return ModuleManager.Instance.MassInstanatiateModules(timeLeft);
+		yield return ModuleManager.Instance.MassInstantiateModules(timeLeft);
 		FlurryHandler.TrackNavigationEvent(gameObject.name, "MenuPanel");
 		guiManager.BringInPanel("MenuPanel", .3f, false, true);
 		

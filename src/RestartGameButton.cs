@@ -38,7 +38,7 @@ public class RestartGameButton : MonoBehaviour
 		float startTime = Time.time;
 		yield return GameManager.instance.AbandonGame();
 		float timeLeft = 2 - (Time.time - startTime);
-		yield return ModuleManager.Instance.MassInstanatiateModules(timeLeft);
+		yield return ModuleManager.Instance.MassInstantiateModules(timeLeft);
 		
 		GameManager.instance.DoStartGame(true);
 	}

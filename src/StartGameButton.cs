@@ -181,7 +181,7 @@ public class StartGameButton : MonoBehaviour
 
 
 		float timeLeft = 5f - (Time.time - startTime);
-		yield return ModuleManager.Instance.MassInstanatiateModules(timeLeft);
+		yield return ModuleManager.Instance.MassInstantiateModules(timeLeft);
 
 		guiManager.Freeze(false);
 		
