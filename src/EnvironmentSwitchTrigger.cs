@@ -41,9 +41,9 @@ public class EnvironmentSwitchTrigger : TriggerBase
             return false;
         }
 
-        CartObstacleHandler obstacle = other.GetComponent<CartObstacleHandler>();
+        CartObstacleHandler handler = other.GetComponent<CartObstacleHandler>();
         // Entry by a cart obstacle handler does not start a transition.
-        if(obstacle)
+        if(handler)
         {
             return false;
         }
@@ -124,8 +124,8 @@ public class EnvironmentSwitchTrigger : TriggerBase
 
     public override bool TriggerExit(Collider2D other)
     {
-        CartObstacleHandler obstacle = other.GetComponent<CartObstacleHandler>();
-        if(obstacle)
+        CartObstacleHandler handler = other.GetComponent<CartObstacleHandler>();
+        if(handler)
         {
             return false;
         }

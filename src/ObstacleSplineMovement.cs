@@ -142,10 +142,10 @@ public class ObstacleSplineMovement : ObstacleBase
 		
 		
 		if (other != null) {
-			CartObstacleHandler pObh = other.GetComponent<CartObstacleHandler>();
-			if (pObh != null)
+			CartObstacleHandler handler = other.GetComponent<CartObstacleHandler>();
+			if (handler != null)
 			{
-				if (!pObh.enabled)
+				if (!handler.enabled)
 				{
 					return false;
 				}
@@ -155,14 +155,14 @@ public class ObstacleSplineMovement : ObstacleBase
 				}
 				// Landing on the enemy while falling and airborne counts as a stomp and bounces
 				// the cart; any other contact is a collision hit.
-				if(!pObh.WasGrounded() && pObh.GetJumpVelocity() < 0) {
-					pObh.ObstacleJump(bigJumpStrength, autoJumpStrength, jumpJuice);
+				if(!handler.WasGrounded() && handler.GetJumpVelocity() < 0) {
+					handler.ObstacleJump(bigJumpStrength, autoJumpStrength, jumpJuice);
 					
 					SoundManager.PlaySoundEvent(soundsEnemy.bounce);
                     SaveManager.instance.CompleteTutorial("EnemyTutorialCompleted");
                 }
 				else {
-					pObh.HandleCollision(this);
+					handler.HandleCollision(this);
 				}
 				SoundManager.PlaySoundEvent(soundsEnemy.death);
 				

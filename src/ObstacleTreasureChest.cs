@@ -107,25 +107,25 @@ public class ObstacleTreasureChest : ObstacleBase
 
 		if (other != null)
 		{
-			CartObstacleHandler pObh = other.GetComponent<CartObstacleHandler>();
-			if (pObh != null && pObh.enabled)
+			CartObstacleHandler handler = other.GetComponent<CartObstacleHandler>();
+			if (handler != null && handler.enabled)
 			{
 				hasTriggered = true;
                 tutorialArrow.SetActive(false);
 				// Stomping while falling opens the chest and bounces; a side hit only knocks it
 				// away unless the player auto-opens chests.
-				if (!pObh.WasGrounded() && pObh.GetJumpVelocity() < 0)
+				if (!handler.WasGrounded() && handler.GetJumpVelocity() < 0)
 				{
 					Open();
                     SaveManager.instance.CompleteTutorial("ChestTutorialCompleted");
-					pObh.ObstacleJump(bigJumpStrength, autoJumpStrength, jumpJuice);
+					handler.ObstacleJump(bigJumpStrength, autoJumpStrength, jumpJuice);
 					SoundManager.PlaySoundEvent(soundsChest.bounce);
 				}
 				else
 				{
 					StartCoroutine(DestructionRoutine());
 					SoundManager.PlaySoundEvent("SFX/General/HitObstacle");
-                    if(pObh.GetPlayerController().AutoOpenChests) { 
+                    if(handler.GetPlayerController().AutoOpenChests) { 
                         Open();
                     }
 				}
@@ -134,8 +134,8 @@ public class ObstacleTreasureChest : ObstacleBase
 			}
 			else
 			{
-				DopeySpecialCharacter pSp = other.GetComponent<DopeySpecialCharacter>();
-				if(pSp != null) {
+				DopeySpecialCharacter dopey = other.GetComponent<DopeySpecialCharacter>();
+				if(dopey != null) {
 					Open();
                     return true;
 				}

@@ -55,13 +55,13 @@ public class TriggerPickupCart : TriggerBase
             return false;
         }
 
-        CartObstacleHandler obstacle = other.GetComponent<CartObstacleHandler>();
-        if (obstacle == null)
+        CartObstacleHandler handler = other.GetComponent<CartObstacleHandler>();
+        if (handler == null)
         {
             return false;
         }
 
-        PlayerController player = obstacle.GetPlayerController();
+        PlayerController player = handler.GetPlayerController();
         if (player == null)
         {
             return false;
