@@ -38,7 +38,7 @@ public class ObstacleSplineMovement : ObstacleBase
 	/// Shared across all enemies, so each activation from inactive alternates which character is
 	/// shown.
 	/// </summary>
-	private static bool person = false;
+	private static bool showHildy = false;
 
 	public SoundEvents soundsEnemy;
 	[System.Serializable]
@@ -64,7 +64,7 @@ public class ObstacleSplineMovement : ObstacleBase
 	{
 		if (!isActive)
 		{
-			person = !person;
+			showHildy = !showHildy;
 		}
 		
 		base.Activate();
@@ -81,8 +81,8 @@ public class ObstacleSplineMovement : ObstacleBase
 		// Override values below -500 mean unset; -1000 is the sentinel used for all three
 		// overrides.
 		passedTime = overridePassedTime >= -500.0f ? overridePassedTime : normalizedStartPosition;
-		hildy.SetActive(person);
-		grim.SetActive(!person);
+		hildy.SetActive(showHildy);
+		grim.SetActive(!showHildy);
 		tutorialArrow.SetActive(!SaveManager.instance.HasValue("EnemyTutorialCompleted"));
 	}
 
