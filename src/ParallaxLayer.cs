@@ -132,8 +132,8 @@ public class ParallaxLayer : MonoBehaviour {
 
 	private void PlaceModule()
 	{
-		//Save temp index
-		int temp = lastModule;
+		//Save the index of the module that drops off
+		int droppedModule = lastModule;
 
 		//Switch indexes
 		lastModule = previousModule;
@@ -142,9 +142,9 @@ public class ParallaxLayer : MonoBehaviour {
 		previousModule = currentModule;
 
 		//Release last module
-		if(temp >= 0)
+		if(droppedModule >= 0)
 		{
-			parallaxModules[temp].ReleaseModule(temp);
+			parallaxModules[droppedModule].ReleaseModule(droppedModule);
 		}
 
 		currentModule = nextModule;
@@ -295,7 +295,7 @@ public class ParallaxLayer : MonoBehaviour {
 
 			Vector3 pos = t.position;
 
-			bool vertical = delta.y == 0f;
+			bool noVerticalDelta = delta.y == 0f;
 
 			yPosition = pos.y;
 
@@ -315,7 +315,7 @@ public class ParallaxLayer : MonoBehaviour {
 
 			pos.y = Mathf.Clamp(pos.y, minimumY, maximumY);
 
-			if (vertical)
+			if (noVerticalDelta)
 			{
 				pos.y = Mathf.MoveTowards(pos.y, targetY, resetStrength);
 				yPosition = Mathf.MoveTowards(0, targetY, resetStrength);
