@@ -24,8 +24,7 @@ public class ContentManager : MonoBehaviour
 		{
             if (instance == null) 
 			{
-                GameObject resObj = new GameObject("ContentManager");
-                instance = resObj.AddComponent<ContentManager>();
+                instance = new GameObject("ContentManager").AddComponent<ContentManager>();
             }
             return instance;
         }

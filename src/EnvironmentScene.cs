@@ -155,9 +155,7 @@ public class EnvironmentScene : MonoBehaviour
 	{
 		if(spriteDict.ContainsKey(n))
 		{
-			Transform t = spriteDict[n].Get();
-			
-			return t;
+			return spriteDict[n].Get();
 		}
 		else
 		{

@@ -93,7 +93,6 @@ public class EnvironmentSwitchTrigger : TriggerBase
         }
 
         Transform sprites = animator.transform;
-        Transform oldParent = transform.parent;
         var player = PlayerController.Instance;
         // Animates even if off camera, then reverts to culling at the end.
         animator.cullingMode = AnimatorCullingMode.AlwaysAnimate;

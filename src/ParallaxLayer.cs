@@ -186,8 +186,7 @@ public class ParallaxLayer : MonoBehaviour {
 			return -1;
 		}
 
-		int random = legalModuleIndexes.RandomItem();
-		return random;
+		return legalModuleIndexes.RandomItem();
 	}
 
 	[ContextMenu("Position Objects")]

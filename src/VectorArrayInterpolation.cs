@@ -40,8 +40,7 @@ public class VectorArrayInterpolation : MonoBehaviour {
 		// initialize an interpolator of the type Hermite Interpolator
 		SplineInterpolator intp = new HermiteInterpolator();
 		// set animatedObjects position to the interpolated value
-		Vector3 tmpPos = intp.InterpolateVector(convertedParam, segment, false, this.vectorData, 0);
-		this.animatedObject.transform.position = tmpPos;	
+		this.animatedObject.transform.position = intp.InterpolateVector(convertedParam, segment, false, this.vectorData, 0);
 	}
 	
 	void OnDrawGizmos()
