@@ -171,16 +171,16 @@ public class EnvironmentScene : MonoBehaviour
 	/// <summary>
 	/// Does nothing once Destroy has cleared the pools; pieces are matched by name.
 	/// </summary>
-	public void FreeSprite(Transform sr)
+	public void FreeSprite(Transform sprite)
 	{
 		//Have to do this because Mobile apparently doesn't like it.
 		if(spriteDict == null)
 		{
 			return;
 		}
-		if(spriteDict.ContainsKey(sr.name))
+		if(spriteDict.ContainsKey(sprite.name))
 		{
-            spriteDict[sr.name].Free(sr);
+            spriteDict[sprite.name].Free(sprite);
 		}
 	}
 	

@@ -50,15 +50,15 @@ public class ModuleSpline : MonoBehaviour
 	/// </summary>
 	public bool Trigger()
 	{
-		bool smashed = false;
+		bool anyTriggered = false;
 		for(int i = 0; i < triggers.Length; i++)
 		{
 			if(triggers[i].TriggerEnter())
 			{
-				smashed = true;
+				anyTriggered = true;
 			}
 		}
-		return smashed;
+		return anyTriggered;
 	}
 	
 	public void Activate()

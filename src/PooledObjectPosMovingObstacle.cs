@@ -26,17 +26,17 @@ public class PooledObjectPosMovingObstacle : PooledObjectPosition {
 			positioned = true;
 		}
 
-		ObstacleSplineMovement obj = pooledObject.GetComponent<ObstacleSplineMovement>();
-		obj.SetOverrideSettings(overrideMovementSpeed, overrideActivationDistance);
+		ObstacleSplineMovement obstacle = pooledObject.GetComponent<ObstacleSplineMovement>();
+		obstacle.SetOverrideSettings(overrideMovementSpeed, overrideActivationDistance);
 		if(doOverrideStartPosition)
 		{
-			obj.SetPassedTime(overrideStartPosition);
+			obstacle.SetPassedTime(overrideStartPosition);
 
 			// Snaps the obstacle onto the spline at the start parameter, overriding the position
 			// the base class set.
-			obj.transform.position = spline.GetSpline().GetPositionOnSpline(overrideStartPosition);
-			obj.transform.rotation = spline.GetSpline().GetOrientationOnSpline(overrideStartPosition);
+			obstacle.transform.position = spline.GetSpline().GetPositionOnSpline(overrideStartPosition);
+			obstacle.transform.rotation = spline.GetSpline().GetOrientationOnSpline(overrideStartPosition);
 		}
-		obj.targetSpline = spline;
+		obstacle.targetSpline = spline;
 	}
 }
