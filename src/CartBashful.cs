@@ -183,8 +183,7 @@ public class CartBashful : CartBase
 	/// </summary>
 	IEnumerator SpecialRoutine()
 	{
-		MissionHandler MissionRef = MissionHandler.Instance;
-		MissionRef.AddOrthogonalProgressA(12,0,true);
+		MissionHandler.Instance.AddOrthogonalProgressA(12,0,true);
 		PlayerController plyc = PlayerController.Instance;
 
 		plyc.parachuteBlocked = true;
