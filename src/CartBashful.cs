@@ -183,7 +183,7 @@ public class CartBashful : CartBase
 	/// </summary>
 	IEnumerator SpecialRoutine()
 	{
-		MissionHandler.Instance.AddOrthogonalProgressA(12,0,true);
+		MissionHandler.Instance.AddOrthogonalProgressA((int) MetricType.UseAllSpecials,0,true);
 		PlayerController plyc = PlayerController.Instance;
 
 		plyc.parachuteBlocked = true;

@@ -200,7 +200,7 @@ public class CartDoc : CartBase
 	IEnumerator SpecialRoutine()
 	{
 
-		MissionHandler.Instance.AddOrthogonalProgressA(12,1,true);
+		MissionHandler.Instance.AddOrthogonalProgressA((int) MetricType.UseAllSpecials,1,true);
 		PlayerController plyc = PlayerController.Instance;
 
 		plyc.parachuteBlocked = true;

@@ -37,7 +37,7 @@ public class CartSneezy : CartBase
     private IEnumerator SpecialRoutine()
 	{
         // Counts mission progress as soon as the move begins, before the first physics step.
-        MissionHandler.Instance.AddOrthogonalProgressA(12, 6, true);
+        MissionHandler.Instance.AddOrthogonalProgressA((int) MetricType.UseAllSpecials, 6, true);
         // Start x is kept so the distance covered during the move can be reported when it ends.
         float startPos = transform.position.x;
 		
