@@ -1208,9 +1208,9 @@ public class PlayerController: MonoBehaviour {
 		// Resetting after the boost check matters, because the boost reads timeSinceGrounded.
 		ResetTimeSinceGrounded();
 		ResetTimeSinceAirborne();
-		MissionHandler.Instance.ResetProgress(12);
+		MissionHandler.Instance.ResetProgress(MissionHandler.TaskType.OpenChests);
 		MissionHandler.Instance.ResetProgress(16);
-		MissionHandler.Instance.ResetProgressA(11);
+		MissionHandler.Instance.ResetProgressA((int) MetricType.SleepyAssist);
 		if(activeCart is CartSneezy) {
 			MissionHandler.Instance.CompareProgress(17, (t.position.x - lastJumpStartX));
 		}
