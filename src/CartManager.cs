@@ -204,7 +204,7 @@ public class CartManager : MonoBehaviour {
 			random = UnityEngine.Random.Range(0, availableCarts.Length);
 			retry++;
 			// Gives up after 1000 random draws rather than risk stalling the frame.
-			if(retry >= 1000){
+			if(retry >= Constants.RETRIES){
 				Debug.LogWarning("Get Cart failed after maximum retries! " + parent.name);
 				return null;
 			}
