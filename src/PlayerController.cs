@@ -831,13 +831,13 @@ public class PlayerController: MonoBehaviour {
 				
 				// The rail's up vector dotted with world right gives the slope: above zero means
 				// the rail runs downhill, below zero uphill.
-				float ySpeed = Vector3.Dot(referenceTransform.up, Vector3.right);
+				float slope = Vector3.Dot(referenceTransform.up, Vector3.right);
 				
 				// Brakes replace downhill acceleration entirely. With brakes bought, the cart
 				// never gains speed on a slope.
-				if(ySpeed > 0) { //Only let it speed up when *going down*
+				if(slope > 0) { //Only let it speed up when *going down*
 					if(brakes) {
-						if(ySpeed > 0.2f && !brakesDown && !isBull) {
+						if(slope > 0.2f && !brakesDown && !isBull) {
 							SoundManager.PlaySoundEvent(sounds.brakes);
 							activeCart.GadgetAnimation(brakesDownID, 0.1f);
 							activeCart.ActivateGadgetNode(sparksName, true);
@@ -848,7 +848,7 @@ public class PlayerController: MonoBehaviour {
 							brakesDown = true;
 						}
 					} else {
-						currentSpeed += Time.deltaTime * Acceleration * ySpeed;
+						currentSpeed += Time.deltaTime * Acceleration * slope;
 					}
 
 					if(steamEngine) {
@@ -870,7 +870,7 @@ public class PlayerController: MonoBehaviour {
 					}
 
 					if(steamEngine) {	//magic train stuff
-						if(ySpeed < -0.2f) {
+						if(slope < -0.2f) {
 							if(!wasSteaming && !isBull) {
 								SoundManager.PlaySoundEvent(sounds.steamBoost);
 								wasSteaming = true;
@@ -879,15 +879,15 @@ public class PlayerController: MonoBehaviour {
 							if(followingCart) {
 								followingCart.PlayGadgetParticle();
 							}
-							// ySpeed is negative here, so the negated steam acceleration adds
+							// slope is negative here, so the negated steam acceleration adds
 							// speed while climbing.
-							currentSpeed += Time.deltaTime * -iapData.steamEngineAcceleration * ySpeed;
+							currentSpeed += Time.deltaTime * -iapData.steamEngineAcceleration * slope;
 						} else if(wasSteaming) {
 							wasSteaming = false;
 							SoundManager.StopSound(sounds.steamBoost);
 						}
 					} else {
-						currentSpeed += Time.deltaTime * Deceleration * ySpeed;
+						currentSpeed += Time.deltaTime * Deceleration * slope;
 					}
 				}
 				// Friction is a per-second factor. Raising it to deltaTime keeps the decay
@@ -1093,9 +1093,9 @@ public class PlayerController: MonoBehaviour {
 			Vector2 pos = transform.position;
 			Collider2D col = Physics2D.OverlapArea(pos + new Vector2(iapData.jewelGrowDistance, 15), pos + new Vector2(iapData.jewelGrowDistance + 1, -15), iapData.jewelMask);
 			if(col) {
-				TriggerPickupScore dj = col.GetComponent<TriggerPickupScore>();
-				if(dj) {
-					dj.Grow(iapData.jewelSize, iapData.jewelGrowTime, iapData.bigJewelValueMultiplier);
+				TriggerPickupScore jewel = col.GetComponent<TriggerPickupScore>();
+				if(jewel) {
+					jewel.Grow(iapData.jewelSize, iapData.jewelGrowTime, iapData.bigJewelValueMultiplier);
 					SoundManager.PlaySoundEvent(sounds.gemGrow);
 				}
 			}
@@ -1641,12 +1641,12 @@ public class PlayerController: MonoBehaviour {
 		if(activeCart == null || followingCart == null || !isPlaying) return;
 
 		//Switching carts.
-		CartBase newFollow = followingCart;
+		CartBase newActive = followingCart;
 		activeCart.StopBeingPlayable();
 		activeCart.LerpToParent(followCartParent);
 		followingCart = activeCart;
 
-		activeCart = newFollow;
+		activeCart = newActive;
 		activeCart.BecomePlayable(this);
 		activeCart.LerpToParent(activeCartParent);
 	}
