@@ -250,13 +250,13 @@ public class DopeySpecialCharacter : MonoBehaviour
             {
                 // The helper's rotation is saved and put back because the spline step reads it
                 // too.
-                Quaternion a = referenceTransform.rotation;
+                Quaternion original = referenceTransform.rotation;
                 // Nose points along the jump arc: at jumpingVelocity 10 the facing is right plus 1
                 // up, about 45 degrees.
                 referenceTransform.forward = Vector3.right + Vector3.up * jumpingVelocity * .1f;
 
                 transform.rotation = Quaternion.Lerp(transform.rotation, referenceTransform.rotation, Time.deltaTime * airRotationSpeed);
-                referenceTransform.rotation = a;
+                referenceTransform.rotation = original;
             }
         }
     }
