@@ -194,17 +194,17 @@ public class Aimer : MonoBehaviour
                         cro = 0.0f;
                     }
 
-                    bool on = false;
+                    bool faded = false;
                     if (amt < 0.0f)
                     {
                         cro = -amt;
                         amt = 0.0f;
-                        on = true;
+                        faded = true;
                     }
 
                     aimCount[i] = amt;
 
-                    if (on)
+                    if (faded)
                     {
                         aimLine[i].active = false;
                     }
