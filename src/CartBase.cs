@@ -289,8 +289,6 @@ public class CartBase : MonoBehaviour {
 			return;
 		}
 
-		string name = prefab.name;
-		
 		if(shownGadgets == null) {
 			shownGadgets = new List<GameObject>();
 		}
