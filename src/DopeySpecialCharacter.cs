@@ -185,10 +185,10 @@ public class DopeySpecialCharacter : MonoBehaviour
             bool landed = false;
 
             // Try to find spline again
-            currentSpline = PlayerController.Instance.GetCurrentModule().GetSpline(transform.position, lastPosition, ref passedTime, false);
+            currentSpline = PlayerController.Instance.GetCurrentModule().GetSpline(transform.position, lastPosition, ref passedTime, true);
             if (currentSpline == null)
             {
-                currentSpline = PlayerController.Instance.GetNextModule().GetSpline(transform.position, lastPosition, ref passedTime, false);
+                currentSpline = PlayerController.Instance.GetNextModule().GetSpline(transform.position, lastPosition, ref passedTime, true);
             }
             
 

@@ -65,7 +65,8 @@ public class SpecialsTests
 	}
 
 	// J13 Dopey: the companion rides ahead of the cart on the rails, taking what it meets, until it falls
-	// (its skate loop stopped, its fall sounded); then it is gone and the special ends.
+	// (its skate loop stopped, its fall sounded), never set back on a rail it has left; then it is gone
+	// and the special ends.
 	[Fact]
 	public void DopeysCompanionRidesAheadUntilItFalls()
 	{
@@ -76,7 +77,13 @@ public class SpecialsTests
 		Host.Step(60);
 		Assert.True(companion.gameObject.activeSelf && companion.transform.position.x > player.transform.position.x + 2);
 		Assert.True(EventManager.Instance.IsPlaying("SFX/Dopey/CompanionSkate"));
-		Assert.True(Play.Until(() => companion.isDying, 3000));
+		for (int i = 0; i < 3000 && !companion.isDying; i++)
+		{
+			float x = companion.transform.position.x;
+			Host.Step();
+			Assert.True(companion.transform.position.x > x - 1);
+		}
+		Assert.True(companion.isDying);
 		Host.Step();
 		Assert.True(Posted("SFX/Dopey/CompanionDeath"));
 		Assert.False(EventManager.Instance.IsPlaying("SFX/Dopey/CompanionSkate"));
