@@ -123,13 +123,8 @@ public class RunTests
 	public void EnemyMetFromTheSideHits()
 	{
 		PlayerController player = Ride.Start();
-		CartBase cart = null;
-		Assert.True(Ride.Until(() =>
-		{
-			bool met = Ride.Count("SFX/General/EnemyDeath") > 0;
-			cart = met ? cart : player.ActiveCart;
-			return met;
-		}, 3000, Ride.Gaps | Ride.Rocks | Ride.Meets));
+		CartBase cart = Ride.UntilEnemyMet(3000);
+		Assert.NotNull(cart);
 		Host.Step(30);
 		Assert.Equal(0, Ride.Count("SFX/General/EnemyBounce"));
 		Assert.True(player.ActiveCart != cart || !GameManager.instance.Playing);
@@ -327,5 +322,20 @@ static class Ride
 			Host.Step();
 		}
 		return condition();
+	}
+
+	// Rides, jumping gaps and rocks but not enemies, until an enemy is met (its death sounds); the cart
+	// that was in front then, or null if none is met within the frames.
+	public static CartBase UntilEnemyMet(int frames)
+	{
+		PlayerController player = PlayerController.Instance;
+		CartBase cart = null;
+		bool met = Until(() =>
+		{
+			bool dead = Count("SFX/General/EnemyDeath") > 0;
+			cart = dead ? cart : player.ActiveCart;
+			return dead;
+		}, frames, Gaps | Rocks | Meets);
+		return met ? cart : null;
 	}
 }

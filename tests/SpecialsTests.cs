@@ -251,13 +251,8 @@ public class SpecialsTests
 		PlayerController player = Ride(0);
 		Program.Command("press ConsumableTray/Chest Opener");
 		Program.Command("press ConsumableTray/Gloom Repellant");
-		CartBase cart = null;
-		Assert.True(global::Ride.Until(() =>
-		{
-			bool met = Posted("SFX/General/EnemyDeath");
-			cart = met ? cart : player.ActiveCart;
-			return met;
-		}, 3000, global::Ride.Gaps | global::Ride.Rocks | global::Ride.Meets));
+		CartBase cart = global::Ride.UntilEnemyMet(3000);
+		Assert.NotNull(cart);
 		Assert.False(Posted("SFX/General/EnemyBounce"));
 		Assert.Equal(0, PlayerPrefs.GetInt("Consumable_Chest Opener") + PlayerPrefs.GetInt("Consumable_Gloom Repellant"));
 		Host.Step(30);
